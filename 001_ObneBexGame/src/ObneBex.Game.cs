@@ -29,9 +29,9 @@ namespace ObneBex.Game {
             mElementCircleBound = new Rectangle(187, 112, 120, 60);
             mNextGemBound = new Rectangle(138, 0, 37, 244);
 
-            // Index 0 is an empty rectangle so the list can be indexed directly by the EGemType
-            // value; gems of the Empty type are skipped before drawing, and the order of the four
-            // entries after it must follow the EGemType order.
+            // Index 0 is an empty rectangle so the list can be indexed directly by the TGemType
+            // value; gems of the None type are skipped before drawing, and the order of the four
+            // entries after it must follow the TGemType order.
             mGemBounds.Add(new Rectangle());
             mGemBounds.Add(new Rectangle(321, 614, 45, 45));
             mGemBounds.Add(new Rectangle(431, 614, 45, 45));
@@ -39,7 +39,7 @@ namespace ObneBex.Game {
             mGemBounds.Add(new Rectangle(487, 614, 45, 45));
 
             // Same layout as mGemBounds: the slot at index 0 keeps the next-gem list aligned with
-            // EGemType values.
+            // TGemType values.
             mNextGemBounds.Add(new Rectangle());
             mNextGemBounds.Add(new Rectangle(350, 668, 32, 32));
             mNextGemBounds.Add(new Rectangle(429, 668, 32, 32));
@@ -74,7 +74,7 @@ namespace ObneBex.Game {
                 for (int j = 0; j < grid.ValidRowCount; ++j) {
                     TGem gem = columns[i].GetGem(j);
 
-                    if (gem.GemType != EGemType.Empty) {
+                    if (gem.GemType != TGemType.None) {
                         int index = (int)gem.GemType;
 
                         // The gem grows about its anchor: when SizeRatio exceeds 1 the destination
@@ -91,7 +91,7 @@ namespace ObneBex.Game {
                 TGemGroup gemGroup = grid.FallingGemGroup;
 
                 for (int i = 0; i < gemGroup.Gems.Length; ++i) {
-                    if (gemGroup.Gems[i].GemType != EGemType.Empty) {
+                    if (gemGroup.Gems[i].GemType != TGemType.None) {
                         TGem gem = gemGroup.Gems[i];
                         int index = (int)gem.GemType;
 
@@ -129,7 +129,7 @@ namespace ObneBex.Game {
             //next gem
             TGemGroup nextGroup = grid.NextGemGroup;
             for (int i = 0; i < nextGroup.Gems.Length; ++i) {
-                if (nextGroup.Gems[i].GemType != EGemType.Empty) {
+                if (nextGroup.Gems[i].GemType != TGemType.None) {
                     int index = (int)(nextGroup.Gems[i].GemType);
 
                     mSpriteBatch.Draw(mGemsTexture, nextGroup.Gems[i].mBlendedPosition, mNextGemBounds[index], Color.White);
@@ -139,7 +139,7 @@ namespace ObneBex.Game {
             List<TGem>[] freeGems = grid.FreeFallingGems;
             for (int i = 0; i < freeGems.Length; ++i) {
                 for (int j = 0; j < freeGems[i].Count; ++j) {
-                    if (freeGems[i][j].GemType != EGemType.Empty) {
+                    if (freeGems[i][j].GemType != TGemType.None) {
                         int index = (int)(freeGems[i][j].GemType);
 
                         Vector2 position = freeGems[i][j].mBlendedPosition;
@@ -210,7 +210,7 @@ namespace ObneBex.Game {
             }
 
             leftTop = new Vector2(player.Grid.LeftBottom.X, y);
-            DrawNumberRightAlign(player.Score, new Vector2(leftTop.X + mGridBackgroundBound.Width - TRect.sRects[(int)TRect.TRectType.Zero].Width, y - TRect.sRects[(int)TRect.TRectType.Zero].Height - spacePadding));
+            DrawNumberRightAlign((long)player.Score, new Vector2(leftTop.X + mGridBackgroundBound.Width - TRect.sRects[(int)TRect.TRectType.Zero].Width, y - TRect.sRects[(int)TRect.TRectType.Zero].Height - spacePadding));
 
             y -= TRect.sRects[(int)TRect.TRectType.Zero].Height;
 

@@ -217,7 +217,7 @@ namespace ObneBex.Game
 
             TButtonGroup buttonGroup = new TButtonGroup();
             mMainPageLayout.AddButtonGroup(buttonGroup);
-            buttonGroup.ButtonDirection = TButtonDirection.RightToDown;
+            buttonGroup.ButtonDirection = TButtonDirection.Horizontal;
 
             Point buttonSize = new Point(280, 60);
             // The middle button sits 50 px below centre. Side buttons are 300 px either side and
@@ -248,7 +248,7 @@ namespace ObneBex.Game
 
             buttonGroup = new TButtonGroup();
             mMainPageLayout.AddButtonGroup(buttonGroup);
-            buttonGroup.ButtonDirection = TButtonDirection.RightToDown;
+            buttonGroup.ButtonDirection = TButtonDirection.Horizontal;
 
             button = new TButton(mGuiManager, "Black", new Rectangle(firstButtonBase.X,
                 firstButtonBase.Y - 250, buttonSize.X, buttonSize.Y), 1, "Altar Of End");
@@ -382,7 +382,7 @@ namespace ObneBex.Game
             emitter.Size2 = 30.8f;
 
             emitter.EmitCount = 2;
-            emitter.EmitMode = TEmitMode.Circle;
+            emitter.EmitMode = TEmitMode.RingMode;
 
             emitter.Radius1 = 0.05f;
             emitter.Radius2 = 0.2f;

@@ -9,8 +9,6 @@ using Microsoft.Xna.Framework.Storage;
 using Burst;
 using Burst.Game;
 using Burst.GUI;
-using Burst.View;
-using Burst.Logic;
 
 namespace ObneBex.Game
 {
@@ -141,7 +139,7 @@ namespace ObneBex.Game
             // SetupPlayers.
             mInstrctionBound = new Rectangle((int)screenLeftTop.X + 20, mPlayer.Grid.MiddleTop.Y, 300, 300);
             // time
-            Rectangle clockRect = TRect.sRects[(int)TRect.TRectType.Clock];
+            Rectangle clockRect = TRect.sRects[(int)TRect.TRectType.Time];
             // mTimeLeftTop holds the "Time" label, minutes, colon, tens-of-seconds digit and units
             // digit, 20 pixels apart after the clock image.
             float oldX = screenLeftTop.X - clockRect.Width / 2 + shiftRight;
@@ -199,7 +197,7 @@ namespace ObneBex.Game
             base.Update(dt);
             if (!mIsGameEnded)
             {
-                InputManager inputManager = BaseGame.InputManager;
+                TInputManager inputManager = BaseGame.InputManager;
             }
 
             // check if all conditions fullfill, then end the game
@@ -389,7 +387,7 @@ namespace ObneBex.Game
                 TButton button = mGuiManager.GUILayout.CurrentFocusButton;
                 Rectangle buttonRect = button.DestRect;
 
-                Rectangle leftRect = TRect.sRects[(int)TRect.TRectType.ArrowLeft];
+                Rectangle leftRect = TRect.sRects[(int)TRect.TRectType.LeftArrow];
                 int top = buttonRect.Y + buttonRect.Height / 2 - leftRect.Height / 2;
 
                 mSpriteBatch.Draw(mInterfaceTexture,
@@ -397,7 +395,7 @@ namespace ObneBex.Game
                     leftRect, Color.White);
                 mSpriteBatch.Draw(mInterfaceTexture,
                    new Vector2(buttonRect.X + buttonRect.Width, top),
-                   TRect.sRects[(int)TRect.TRectType.ArrowRight], Color.White);
+                   TRect.sRects[(int)TRect.TRectType.RightArrow], Color.White);
             }
         }
 
@@ -409,15 +407,15 @@ namespace ObneBex.Game
             Point nextLeftTop = new Point(mInstrctionBound.X, mInstrctionBound.Y);
 
             // instruction
-            mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.Instruction], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.Goal], Color.White);
             nextLeftTop.Y += lineSpaing + spacing * 2;
             leftTop.Y += lineSpaing + spacing * 2;
             if (mTargetComboCount > 0)
             {
                 // combo no string
-                mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.ComboNo], Color.White);
+                mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.Combo], Color.White);
                 // colon
-                float leftX = leftTop.X + TRect.sRects[(int)TRect.TRectType.ComboNo].Width;
+                float leftX = leftTop.X + TRect.sRects[(int)TRect.TRectType.Combo].Width;
                 mSpriteBatch.Draw(mInterfaceTexture, new Vector2(leftX, leftTop.Y), TRect.sRects[(int)TRect.TRectType.Colon], Color.White);
                 leftX += TRect.sRects[(int)TRect.TRectType.Colon].Width + spacing * 2;
                 // combo count no/target count count
@@ -427,9 +425,9 @@ namespace ObneBex.Game
             if (mTargetComboMax > 0)
             {
                 // combo no string
-                mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.MaxComboNo], Color.White);
+                mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.Max], Color.White);
                 // colon
-                float leftX = leftTop.X + TRect.sRects[(int)TRect.TRectType.ComboNo].Width;
+                float leftX = leftTop.X + TRect.sRects[(int)TRect.TRectType.Combo].Width;
                 mSpriteBatch.Draw(mInterfaceTexture, new Vector2(leftX, leftTop.Y), TRect.sRects[(int)TRect.TRectType.Colon], Color.White);
                 leftX += TRect.sRects[(int)TRect.TRectType.Colon].Width + spacing * 2;
                 // combo count no/target count count
@@ -446,14 +444,14 @@ namespace ObneBex.Game
             if (mTargetGemCount > 0)
             {
                 // gem string
-                mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.Gem], Color.White);
+                mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.Gems], Color.White);
                 // Moves up half a line so the per-gem rows, each one gem height apart starting at
                 // i=1, begin next to the Gem label.
                 leftTop.Y -= lineSpaing / 2;
                 float[] gemsCount = mPlayer.Grid.GemsCount;
                 List<Rectangle> gemRect = mGridRenderer.GemBounds;
                 // Index 0 of the gem types is skipped, the same as in IsAllConditionsFullfill.
-                for (int i = 1; i < (int)TBasicGem.TType.Size; ++i)
+                for (int i = 1; i < (int)TGemType.GemTypeCount; ++i)
                 {
                     mSpriteBatch.Draw(mInterfaceTexture, 
                         new Vector2(leftTop.X, leftTop.Y + gemRect[1].Height * i - 5),
@@ -475,8 +473,8 @@ namespace ObneBex.Game
             // Each digit is taken as 20 pixels wide when placing the fraction sign after the first
             // number.
             leftTop.X += numberLength * 20;
-            mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.Fraction], Color.White);
-            leftTop.X += TRect.sRects[(int)TRect.TRectType.Fraction].Width;
+            mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.Slash], Color.White);
+            leftTop.X += TRect.sRects[(int)TRect.TRectType.Slash].Width;
             mGridRenderer.DrawNumberLeftAlign(baseNumber, leftTop);
         }
 
@@ -622,7 +620,7 @@ namespace ObneBex.Game
                 (int)mResultBackgroundSize.Y * 2
                 );
             mSpriteBatch.Draw(mInterfaceTexture, background, TRect.sRects[
-                (int)TRect.TRectType.MiddleLeftRight], new Color(Color.Black, 0.8f));
+                (int)TRect.TRectType.Black], new Color(Color.Black, 0.8f));
         }
 
         /// <summary>
@@ -646,7 +644,7 @@ namespace ObneBex.Game
                 // display rank image
                 mSpriteBatch.Draw(mInterfaceTexture,
                     new Vector2(mCenter.X + wordSize.X / 2, leftY - 2),
-                    TRect.sRects[(int)(TRect.TRectType.Rank1) + mRank - 1],
+                    TRect.sRects[(int)(TRect.TRectType.D) + mRank - 1],
                     Color.White);
                 if (mCurrentLevel >= TAdvState.sMaxLevel - 1)
                 {

@@ -150,8 +150,8 @@ namespace ObneBex.Game
             mGuiManager.LoadFont("Arial");
             mGuiManager.AddSkin("Texture/inGame_HD");
 
-            mGuiManager.AddButtonBound("White", TRect.sRects[(int)TSkin.FocusWhiteBg]);
-            mGuiManager.AddButtonBound("Black", TRect.sRects[(int)TSkin.FocusBlackBg]);
+            mGuiManager.AddButtonBound("White", new Rectangle[] { TRect.sRects[(int)TRect.TRectType.White] });
+            mGuiManager.AddButtonBound("Black", new Rectangle[] { TRect.sRects[(int)TRect.TRectType.Black] });
 
             // Add button group
             TButtonGroup buttonGroup = new TButtonGroup();
@@ -196,11 +196,11 @@ namespace ObneBex.Game
             {
                 TButton focusButton = mGuiManager.GUILayout.CurrentFocusButton;
                 Rectangle rect = focusButton.DestRect;
-                Rectangle src = TRect.sRects[(int)TSkin.FocusBlack];
+                Rectangle src = TRect.sRects[(int)TRect.TRectType.RightArrow];
                 int offsetY = rect.Y + rect.Height / 2 - src.Height / 2;
 
                 mSpriteBatch.Draw(mInterfaceTexture, new Vector2(rect.X - src.Width, offsetY), src, Color.White);
-                mSpriteBatch.Draw(mInterfaceTexture, new Vector2(rect.X + rect.Width, offsetY), TRect.sRects[(int)TSkin.FocusWhite], Color.White);
+                mSpriteBatch.Draw(mInterfaceTexture, new Vector2(rect.X + rect.Width, offsetY), TRect.sRects[(int)TRect.TRectType.LeftArrow], Color.White);
             }
         }
 
@@ -226,7 +226,7 @@ namespace ObneBex.Game
                 grades = TSaveData.HighScoreData.AltarOfEndGrade;
             }
 
-            Rectangle space = TRect.sRects[(int)TSkin.FocusWhite];
+            Rectangle space = TRect.sRects[(int)TRect.TRectType.LeftArrow];
             List<TButton> buttons = mGuiManager.GUILayout.ButtonGroups[0].Buttons;
 
             // Buttons were added from highest level to lowest, so button i shows the grade of
@@ -234,9 +234,9 @@ namespace ObneBex.Game
             int offset = buttons.Count - 1;
             for (int i = 0; i < buttons.Count; ++i)
             {
-                // The saved grade is an offset from TSkin.Grade4; a sum of 0 or less draws
+                // The saved grade is an offset from TRect.TRectType.D; a sum of 0 or less draws
                 // nothing, and otherwise the sprite drawn is sRects[grade - 1].
-                int grade = grades[offset - i] + (int)TSkin.Grade4;
+                int grade = grades[offset - i] + (int)TRect.TRectType.D;
                 if (grade > 0)
                 {
                     Vector2 pos = new Vector2(buttons[i].DestRect.Right + space.Width, buttons[i].DestRect.Y + 3);

@@ -5,9 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Burst;
 using Burst.Game;
-using Burst.MathHelpers;
 using Burst.Audio;
-using Burst.IO;
 using Burst.GUI;
 
 namespace ObneBex.Game
@@ -646,10 +644,10 @@ namespace ObneBex.Game
 			{
 				int offset = 10;
 				Point layoutSize = new Point( 340, 40 );
-				Rectangle focusRect = TRect.sRects[(int)TRect.TRectType.Focus];
+				Rectangle focusRect = TRect.sRects[(int)TRect.TRectType.RightArrow];
 				Rectangle topRect = TRect.sRects[(int)TRect.TRectType.Retry];
-				Rectangle yesRect = TRect.sRects[(int)TRect.TRectType.YesButton];
-				Rectangle noRect = TRect.sRects[(int)TRect.TRectType.NoButton];
+				Rectangle yesRect = TRect.sRects[(int)TRect.TRectType.Yes];
+				Rectangle noRect = TRect.sRects[(int)TRect.TRectType.No];
 
 				Point layoutLeftTop = new Point( center.X - layoutSize.X / 2, center.Y - layoutSize.Y - offset - topRect.Height );
 				mRetryLayout.AddBackgroundImage( new TBackgroundImage( 
@@ -691,7 +689,7 @@ namespace ObneBex.Game
 				// 2P
 				// Controller button.
 				// For restart
-				Rectangle focusRect = TRect.sRects[(int)TRect.TRectType.Focus];
+				Rectangle focusRect = TRect.sRects[(int)TRect.TRectType.RightArrow];
 
 				int offset = 10;
 				Point layoutSize = new Point( 390, 40 );
@@ -738,11 +736,11 @@ namespace ObneBex.Game
 			{
 				TButton focusButton = mGuiManager.GUILayout.CurrentFocusButton;
 				Rectangle focusRect = focusButton.DestRect;
-				Rectangle srcRect = TRect.sRects[(int)TRect.TRectType.Focus];
+				Rectangle srcRect = TRect.sRects[(int)TRect.TRectType.RightArrow];
 				int top = focusRect.Y + focusRect.Height / 2 - srcRect.Height / 2;
 				mSpriteBatch.Draw( mInterfaceTexture, new Vector2( focusRect.X - srcRect.Width, top ), srcRect, Color.White );
 
-				mSpriteBatch.Draw( mInterfaceTexture, new Vector2( focusRect.X + focusRect.Width, top ), TRect.sRects[(int)TRect.TRectType.FocusReverse], Color.White );
+				mSpriteBatch.Draw( mInterfaceTexture, new Vector2( focusRect.X + focusRect.Width, top ), TRect.sRects[(int)TRect.TRectType.LeftArrow], Color.White );
 			}
 		}
 

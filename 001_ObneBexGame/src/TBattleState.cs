@@ -338,8 +338,8 @@ namespace ObneBex.Game
             Point aExtend = new Point(550, 30);
             int aPadding = 5;
 
-            Rectangle aRectClockwise = TRect.sRects[(int)TRect.TRectType.RotateClockwise];
-            Rectangle aRectExpand = TRect.sRects[(int)TRect.TRectType.NextTarget];
+            Rectangle aRectClockwise = TRect.sRects[(int)TRect.TRectType.AButton];
+            Rectangle aRectExpand = TRect.sRects[(int)TRect.TRectType.RB];
 
             // Box size: width is 2*550 + 2*5 = 1110 and height is 5*30 + 6*5 = 180, so it covers
             // the title and three rows of two controls.
@@ -356,24 +356,24 @@ namespace ObneBex.Game
             // Each row has two columns. The left one starts at center - 550 and the right one at
             // center, and the label sits just past the icon width.
             Vector2 aLeftPoint = new Vector2(aCenter.X, aCenter.Y - aRectClockwise.Height - aPadding);
-            mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X - aExtend.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.RotateClockwise], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X - aExtend.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.AButton], Color.White);
             mSpriteBatch.DrawString(mFont, "Rotate Clockwise", new Vector2(aLeftPoint.X - aExtend.X + aRectClockwise.Width, aLeftPoint.Y), Color.White);
 
-            mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.RotateCounterClockWise], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.BButton], Color.White);
             mSpriteBatch.DrawString(mFont, "Rotate Anti-Clockwise", new Vector2(aLeftPoint.X + aRectClockwise.Width, aLeftPoint.Y), Color.White);
 
             // Rows step down by 30 + 5 = 35 pixels.
             aLeftPoint.Y += aExtend.Y + aPadding;
-            mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X - aExtend.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.ExpandTargetPlatform], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X - aExtend.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.XButton], Color.White);
             mSpriteBatch.DrawString(mFont, "Add Target's Platform Level", new Vector2(aLeftPoint.X - aExtend.X + aRectClockwise.Width, aLeftPoint.Y), Color.White);
 
-            mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.ExpandSelfPlatform], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.YButton], Color.White);
             mSpriteBatch.DrawString(mFont, "Reduce Self Platform Level", new Vector2(aLeftPoint.X + aRectClockwise.Width, aLeftPoint.Y), Color.White);
 
             aLeftPoint.Y += aExtend.Y + aPadding;
-            mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X - aExtend.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.NextTarget], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X - aExtend.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.RB], Color.White);
             mSpriteBatch.DrawString(mFont, "Change Target", new Vector2(aLeftPoint.X - aExtend.X + aRectExpand.Width, aLeftPoint.Y), Color.White);            
-            mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.PrevTarget], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.LB], Color.White);
             mSpriteBatch.DrawString(mFont, "Change Target", new Vector2(aLeftPoint.X + aRectExpand.Width, aLeftPoint.Y), Color.White);
 
         }
@@ -386,15 +386,15 @@ namespace ObneBex.Game
         {
             mGuiManager.LoadFont("Arial");
             mGuiManager.AddSkin("Texture/inGame_HD");
-            mGuiManager.AddButtonBound("Yes", TRect.sRects[(int)TRect.TRectType.SwitchOn]);
-            mGuiManager.AddButtonBound("No", TRect.sRects[(int)TRect.TRectType.SwitchOff]);
-            mGuiManager.AddButtonBound("Black", TRect.sRects[(int)TRect.TRectType.Black]);
+            mGuiManager.AddButtonBound("Yes", new Rectangle[] { TRect.sRects[(int)TRect.TRectType.Yes] });
+            mGuiManager.AddButtonBound("No", new Rectangle[] { TRect.sRects[(int)TRect.TRectType.No] });
+            mGuiManager.AddButtonBound("Black", new Rectangle[] { TRect.sRects[(int)TRect.TRectType.Black] });
 
             Point aCenter = new Point(mViewport.Width / 2, mViewport.Height / 2);
             mPauseLayout = new TGUILayout(mGuiManager);
             int aPadding = 10;
             Point aExtend = new Point(440, 40);
-            Rectangle aSelectorRect = TRect.sRects[(int) TRect.TRectType.LeftSelector];
+            Rectangle aSelectorRect = TRect.sRects[(int) TRect.TRectType.LeftArrow];
             // The three buttons are 440x40 and stacked 50 apart, starting 90 above the screen
             // centre so the group sits roughly centred.
             Point aLeftTop = new Point(aCenter.X - aExtend.X / 2, aCenter.Y - aExtend.Y * 2 - aPadding);
@@ -544,7 +544,7 @@ namespace ObneBex.Game
             aEmitter.Size1 = 40.5f;
             aEmitter.Size2 = 55.8f;
             aEmitter.EmitCount = 2;
-            aEmitter.EmitMode = TEmitMode.FullCircle;
+            aEmitter.EmitMode = TEmitMode.RingSpreadMode;
             aEmitter.Radius1 = 0.05f;
             aEmitter.Radius2 = 0.2f;
             aEmitter.AngularSpeed1 = 0.5f;
@@ -587,7 +587,7 @@ namespace ObneBex.Game
             // config aOverflowEmitter
             mOverflowEmitter = new TParticleEmitter(aEmitter);
             mGemParticleSystem.AddEmitter(mOverflowEmitter);
-            mOverflowEmitter.EmitMode = TEmitMode.Direction;
+            mOverflowEmitter.EmitMode = TEmitMode.PointMode;
             mOverflowEmitter.Normal = Vector3.Up;
             mOverflowEmitter.Velocity1 = Vector3.Up * 145 + Vector3.Left * 50;
             mOverflowEmitter.Velocity2 = Vector3.Up * 145 + Vector3.Right * 50;
@@ -621,7 +621,7 @@ namespace ObneBex.Game
             TParticleEmitter aWorldEmitter = new TParticleEmitter(aEmitter);
             aWorldParticleEmitter[0] = aWorldEmitter;
             mGemParticleSystem.AddEmitter(aWorldEmitter);
-            aWorldEmitter.EmitMode = TEmitMode.FullCircle;
+            aWorldEmitter.EmitMode = TEmitMode.RingSpreadMode;
             aWorldEmitter.Radius1 = 0.1f;
             aWorldEmitter.Radius2 = 100.1f;
             aWorldEmitter.Size1 = 20.5f;
@@ -635,7 +635,7 @@ namespace ObneBex.Game
             aWorldEmitter = new TParticleEmitter(aWorldEmitter);
             aWorldParticleEmitter[1] = aWorldEmitter;
             mGemParticleSystem.AddEmitter(aWorldEmitter);
-            aWorldEmitter.EmitMode = TEmitMode.FullCircle;
+            aWorldEmitter.EmitMode = TEmitMode.RingSpreadMode;
             aWorldEmitter.Radius1 = 0.1f;
             aWorldEmitter.Radius2 = 100.1f;
             aWorldEmitter.Size1 = 20.5f;

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 
 using Burst.Game;
-using Burst.Input;
 using Burst.Graphics;
 using Burst.Audio;
 using Burst.Utility;
@@ -68,7 +67,7 @@ namespace ObneBex.Game
             emitter.Size1 = 80.5f;
             emitter.Size2 = 85.8f;
             emitter.EmitCount = 1;
-            emitter.EmitMode = TEmitMode.Uniform;
+            emitter.EmitMode = TEmitMode.PointMode;
             emitter.Radius1 = 0.05f;
             emitter.Radius2 = 3.2f;
             emitter.AngularSpeed1 = 0.5f;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Burst.GUI;
 using Burst.Game;
-using Burst.Particle;
 using Burst.Audio;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -204,8 +203,8 @@ namespace ObneBex.Game
 
             // The panel is centred horizontally but pinned to three margins from the top, and it
             // grows with mCurrentSize.
-            mSpriteBatch.Draw(mInterfaceTexture, mDestRect, TRect.sRects[(int)TRect.TType.MenuBackground_Original], Color.White);
-            Rectangle borderSrcRect = TRect.sRects[(int)TRect.TType.BorderLeftTop];
+            mSpriteBatch.Draw(mInterfaceTexture, mDestRect, TRect.sRects[(int)TRect.TRectType.FrameCenter], Color.White);
+            Rectangle borderSrcRect = TRect.sRects[(int)TRect.TRectType.FrameLeftTop];
             Color borderColor = Color.White;
             Vector2 borderSize = new Vector2(borderSrcRect.Width, borderSrcRect.Height);
 
@@ -213,33 +212,33 @@ namespace ObneBex.Game
 
             borderSrcRect.X = mDestRect.X - borderSrcRect.Width;
             borderSrcRect.Y = mDestRect.Y - borderSrcRect.Height;
-            mSpriteBatch.Draw(mInterfaceTexture, borderSrcRect, TRect.sRects[(int)TRect.TType.BorderLeftTop], borderColor);
+            mSpriteBatch.Draw(mInterfaceTexture, borderSrcRect, TRect.sRects[(int)TRect.TRectType.FrameLeftTop], borderColor);
 
             // borderSrcRect is reused as the destination for each corner. Only X or Y changes
             // between draws, so the corners must be drawn in this clockwise order.
             borderSrcRect.X = mDestRect.Right;
-            mSpriteBatch.Draw(mInterfaceTexture, borderSrcRect, TRect.sRects[(int)TRect.TType.BorderRightTop], borderColor);
+            mSpriteBatch.Draw(mInterfaceTexture, borderSrcRect, TRect.sRects[(int)TRect.TRectType.FrameRightTop], borderColor);
 
             borderSrcRect.Y = mDestRect.Bottom;
-            mSpriteBatch.Draw(mInterfaceTexture, borderSrcRect, TRect.sRects[(int)TRect.TType.BorderRightBottom], borderColor);
+            mSpriteBatch.Draw(mInterfaceTexture, borderSrcRect, TRect.sRects[(int)TRect.TRectType.FrameRightBottom], borderColor);
 
             // Before this line borderSrcRect.Width holds the source width, and it is never changed
             // afterwards, so the left offset matches the top-left corner.
             borderSrcRect.X = mDestRect.X - borderSrcRect.Width;
-            mSpriteBatch.Draw(mInterfaceTexture, borderSrcRect, TRect.sRects[(int)TRect.TType.BorderLeftBottom], borderColor);
+            mSpriteBatch.Draw(mInterfaceTexture, borderSrcRect, TRect.sRects[(int)TRect.TRectType.FrameLeftBottom], borderColor);
 
             // Draw 4 edges.
             Color edgeColor = Color.White;
             Rectangle edgeDestRect = new Rectangle(mDestRect.X, mDestRect.Y - borderSrcRect.Height,
                 mDestRect.Width, borderSrcRect.Height);
-            mSpriteBatch.Draw(mInterfaceTexture, edgeDestRect, TRect.sRects[(int)TRect.TType.MenuBorder_Top], edgeColor);
+            mSpriteBatch.Draw(mInterfaceTexture, edgeDestRect, TRect.sRects[(int)TRect.TRectType.FrameTop], edgeColor);
             edgeDestRect.Y = mDestRect.Bottom;
-            mSpriteBatch.Draw(mInterfaceTexture, edgeDestRect, TRect.sRects[(int)TRect.TType.MenuBorder_Bottom], edgeColor);
+            mSpriteBatch.Draw(mInterfaceTexture, edgeDestRect, TRect.sRects[(int)TRect.TRectType.FrameBottom], edgeColor);
             edgeDestRect = new Rectangle(mDestRect.X - borderSrcRect.Width, mDestRect.Y,
                 borderSrcRect.Width, mDestRect.Height);
-            mSpriteBatch.Draw(mInterfaceTexture, edgeDestRect, TRect.sRects[(int)TRect.TType.MenuBorder_Left], edgeColor);
+            mSpriteBatch.Draw(mInterfaceTexture, edgeDestRect, TRect.sRects[(int)TRect.TRectType.FrameLeft], edgeColor);
             edgeDestRect.X = mDestRect.Right;
-            mSpriteBatch.Draw(mInterfaceTexture, edgeDestRect, TRect.sRects[(int)TRect.TType.MenuBorder_Right], edgeColor);
+            mSpriteBatch.Draw(mInterfaceTexture, edgeDestRect, TRect.sRects[(int)TRect.TRectType.FrameRight], edgeColor);
         }
 
         private bool HasNextSignal()
@@ -404,7 +403,7 @@ namespace ObneBex.Game
             mGuiManager.LoadFont("Arial");
 
             mGuiManager.AddSkin("Texture/inGame_HD");
-            mGuiManager.AddButtonBound("Black", new Rectangle[] { TRect.sRects[(int)TRect.TType.Button_Black] });
+            mGuiManager.AddButtonBound("Black", new Rectangle[] { TRect.sRects[(int)TRect.TRectType.Black] });
 
             Point size = new Point(50, 50);
             int sizeMarginX = 5;
@@ -488,11 +487,11 @@ namespace ObneBex.Game
 
                     // Draw upper
                     Rectangle destRect = new Rectangle(rect.Left, rect.Top - margin, rect.Width, margin);
-                    mSpriteBatch.Draw(mInterfaceTexture, destRect, TRect.sRects[(int)TRect.TType.FrameSelection_Horizontal], color);
+                    mSpriteBatch.Draw(mInterfaceTexture, destRect, TRect.sRects[(int)TRect.TRectType.White], color);
 
                     // Draw bottom
                     destRect.Y = rect.Bottom;
-                    mSpriteBatch.Draw(mInterfaceTexture, destRect, TRect.sRects[(int)TRect.TType.FrameSelection_Horizontal], color);
+                    mSpriteBatch.Draw(mInterfaceTexture, destRect, TRect.sRects[(int)TRect.TRectType.White], color);
                 }
             }
         }

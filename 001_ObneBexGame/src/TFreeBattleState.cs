@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Burst.Game;
-using Burst.Network;
 using Burst.GUI;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
@@ -61,11 +60,11 @@ namespace ObneBex.Game
 
             Vector2 center = new Vector2((vp.Width * 0.5f), vp.Height * 0.25f);
 
-            Rectangle untiRect = TRect.sRects[(int)TRect.TRectType.Num0];
+            Rectangle untiRect = TRect.sRects[(int)TRect.TRectType.Zero];
 
             float colonOffset = TRect.sRects[(int)TRect.TRectType.Colon].Width / 2;
-            float numberWidth = TRect.sRects[(int)TRect.TRectType.Num0].Width;
-            Rectangle numberRect = TRect.sRects[(int)TRect.TRectType.Num0];
+            float numberWidth = TRect.sRects[(int)TRect.TRectType.Zero].Width;
+            Rectangle numberRect = TRect.sRects[(int)TRect.TRectType.Zero];
             Rectangle timeRect = TRect.sRects[(int)TRect.TRectType.Time];
 
             float timeWidth = TRect.sRects[(int)TRect.TRectType.Time].Width / 2;
@@ -79,7 +78,7 @@ namespace ObneBex.Game
                                             new Vector2(center.X + 0f, center.Y + numberRect.Height),
                                             new Vector2(center.X + numberWidth - 3f, center.Y + numberRect.Height)};
 
-            Rectangle scoreRect = TRect.sRects[(int)TRect.TRectType.PlayerLevel];
+            Rectangle scoreRect = TRect.sRects[(int)TRect.TRectType.Level];
             // The player level label sits centred above a single digit, and both are placed above
             // the screen-centre point.
             mLevelLeftTop = new Vector2[2] {new Vector2(center.X - scoreRect.Width/2, center.Y - scoreRect.Height - untiRect.Height),
@@ -235,10 +234,10 @@ namespace ObneBex.Game
             {
                 // Unlimited time shows infinity glyphs in the minutes and both seconds slots,
                 // keeping the same layout as the clock.
-                mSpriteBatch.Draw(mInterfaceTexture, mTimeLeftTop[1], TRect.sRects[(int)TRect.TRectType.Infinite], Color.White);
+                mSpriteBatch.Draw(mInterfaceTexture, mTimeLeftTop[1], TRect.sRects[(int)TRect.TRectType.Hiphen], Color.White);
                 mGridRenderer.DrawMessage(TRect.TRectType.Colon, mTimeLeftTop[2]);
-                mSpriteBatch.Draw(mInterfaceTexture, mTimeLeftTop[3], TRect.sRects[(int)TRect.TRectType.Infinite], Color.White);
-                mSpriteBatch.Draw(mInterfaceTexture, mTimeLeftTop[4], TRect.sRects[(int)TRect.TRectType.Infinite], Color.White);
+                mSpriteBatch.Draw(mInterfaceTexture, mTimeLeftTop[3], TRect.sRects[(int)TRect.TRectType.Hiphen], Color.White);
+                mSpriteBatch.Draw(mInterfaceTexture, mTimeLeftTop[4], TRect.sRects[(int)TRect.TRectType.Hiphen], Color.White);
             }
 
         }
@@ -325,10 +324,10 @@ namespace ObneBex.Game
 
             Point buttonDim = new Point(200, 40);
 
-            Rectangle focusButtonRect = TRect.sRects[(int)TRect.TRectType.FocusButton];
-            Rectangle inputA = TRect.sRects[(int)TRect.TRectType.InputA];
-            Rectangle inputB = TRect.sRects[(int)TRect.TRectType.InputB];
-            Rectangle inputX = TRect.sRects[(int)TRect.TRectType.InputX];
+            Rectangle focusButtonRect = TRect.sRects[(int)TRect.TRectType.RightArrow];
+            Rectangle inputA = TRect.sRects[(int)TRect.TRectType.AButton];
+            Rectangle inputB = TRect.sRects[(int)TRect.TRectType.BButton];
+            Rectangle inputX = TRect.sRects[(int)TRect.TRectType.XButton];
 
             // Top-left of the top button, moved up by one extra offset so the backdrop starts 10
             // pixels above it.
@@ -369,14 +368,14 @@ namespace ObneBex.Game
             {
                 TButton focusButton = mGuiManager.GUILayout.CurrentFocusButton;
                 Rectangle focusButtonDestRect = focusButton.DestRect;
-                Rectangle focusButtonRect = TRect.sRects[(int)TRect.TRectType.FocusButton];
+                Rectangle focusButtonRect = TRect.sRects[(int)TRect.TRectType.RightArrow];
                 // This centres the arrow sprite vertically on the focused button: button top +
                 // half the button height - half the arrow height.
                 int focusButtonYPos = focusButtonDestRect.Y + (int)(focusButtonDestRect.Height * 0.5f) - (int)(focusButtonRect.Height * 0.5f);
                 // One arrow sits just left of the button, and its flipped twin sits just right of
                 // it.
                 mSpriteBatch.Draw(mInterfaceTexture, new Vector2(focusButtonDestRect.X - focusButtonRect.Width, focusButtonYPos), focusButtonRect, Color.White);
-                mSpriteBatch.Draw(mInterfaceTexture, new Vector2(focusButtonDestRect.X + focusButtonDestRect.Width, focusButtonYPos), TRect.sRects[(int)TRect.TRectType.FocusButtonFlip], Color.White);
+                mSpriteBatch.Draw(mInterfaceTexture, new Vector2(focusButtonDestRect.X + focusButtonDestRect.Width, focusButtonYPos), TRect.sRects[(int)TRect.TRectType.LeftArrow], Color.White);
             
             }
         }

@@ -71,7 +71,7 @@ namespace ObneBex.Game
             emitter.Size1 = 40.5f;
             emitter.Size2 = 55.8f;
             emitter.EmitCount = 2;
-            emitter.EmitMode = TEmitMode.MOTIONTRAIL;
+            emitter.EmitMode = TEmitMode.PointMode;
             emitter.Radius1 = 0.05f;
             emitter.Radius2 = 0.2f;
             emitter.AngularSpeed1 = 0.5f;
@@ -117,7 +117,7 @@ namespace ObneBex.Game
             // left or right of a 145-unit rise.
             mOverflowEmitter = new TParticleEmitter(emitter);
             mGemParticleSystem.AddEmitter(mOverflowEmitter);
-            mOverflowEmitter.EmitMode = TEmitMode.EXPLODE;
+            mOverflowEmitter.EmitMode = TEmitMode.SphereMode;
             mOverflowEmitter.Normal = Vector3.Up;
             mOverflowEmitter.Velocity1 = Vector3.Up * 145.0f + Vector3.Left * 50.0f;
             mOverflowEmitter.Velocity2 = Vector3.Up * 145.0f + Vector3.Right * 50.0f;

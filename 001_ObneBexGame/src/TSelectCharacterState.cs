@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Burst.Animation;
 using Burst.Game;
 using Burst.GUI;
 using Microsoft.Xna.Framework;
@@ -315,7 +314,7 @@ namespace ObneBex.Game
             mGuiManager.AddSkin("Texture/character_textureSet_005");
             mGuiManager.AddSkin("Texture/character_textureSet_006");
             mGuiManager.AddButtonBound("CharacterIcon",
-                new Rectangle(0, 37, 120, 40));       
+                new Rectangle[] { new Rectangle(0, 37, 120, 40) });       
         }
 
         private void UpdateMagicSigns(float dt)

@@ -63,11 +63,11 @@ namespace ObneBex.Game
 			Vector2 center = new Vector2(mViewport.Width / 2, mViewport.Height / 2);
 			// The logo is centered horizontally and sits 20 pixels below the title band. The band
 			// top is a third of the half height, e.g. 720 high gives 360 - 240 = 120.
-			mTitleLeftTop = new Vector2(center.X - TRect.sRects[(int)TRect.TType.TTitle].Width / 2, 
+			mTitleLeftTop = new Vector2(center.X - TRect.sRects[(int)TRect.TRectType.Title].Width / 2, 
 				                        center.Y - center.Y * 0.6667f + 20);
 			mTitleBackgronudDest = new Rectangle(0,
 				                                 (int)(center.Y - center.Y * 0.6667f), 
-												 mViewport.Width, TRect.sRects[(int)TRect.TType.TTitleBack].Height);
+												 mViewport.Width, TRect.sRects[(int)TRect.TRectType.TitleBackground].Height);
 
 			// Audio must be set up before SetupGUI, because menu cues play as soon as the GUI
 			// starts updating.
@@ -144,20 +144,20 @@ namespace ObneBex.Game
 			mGuiManager.LoadFont("Arial");
 			mGuiManager.AddSkin("Texture/inGame_HD");
 			
-			mGuiManager.AddButtonBound("Arcade", new Rectangle[] {TRect.sRects[(int)TRect.TType.TArcadeText]});
-			mGuiManager.AddButtonBound("Versus", new Rectangle[]{TRect.sRects[(int)TRect.TType.TVersusText]});
-			mGuiManager.AddButtonBound("Adventure", new Rectangle[]{TRect.sRects[(int)TRect.TType.TAdventureText]});
-			mGuiManager.AddButtonBound("Record", new Rectangle[]{TRect.sRects[(int)TRect.TType.TRecordText]});
-			mGuiManager.AddButtonBound("Exit", new Rectangle[]{TRect.sRects[(int)TRect.TType.TExitText]});
-			mGuiManager.AddButtonBound("Single", new Rectangle[]{TRect.sRects[(int)TRect.TType.TSingleText]});
-			mGuiManager.AddButtonBound ("Cooperate", new Rectangle[]{TRect.sRects [(int)TRect.TType.TCooperateText]});
+			mGuiManager.AddButtonBound("Arcade", new Rectangle[] {TRect.sRects[(int)TRect.TRectType.Arcade]});
+			mGuiManager.AddButtonBound("Versus", new Rectangle[]{TRect.sRects[(int)TRect.TRectType.Versus]});
+			mGuiManager.AddButtonBound("Adventure", new Rectangle[]{TRect.sRects[(int)TRect.TRectType.Adventure]});
+			mGuiManager.AddButtonBound("Record", new Rectangle[]{TRect.sRects[(int)TRect.TRectType.HighestScores]});
+			mGuiManager.AddButtonBound("Exit", new Rectangle[]{TRect.sRects[(int)TRect.TRectType.Exit]});
+			mGuiManager.AddButtonBound("Single", new Rectangle[]{TRect.sRects[(int)TRect.TRectType.Single]});
+			mGuiManager.AddButtonBound ("Cooperate", new Rectangle[]{TRect.sRects [(int)TRect.TRectType.Cooperate]});
 			// "Black" reuses the Cooperate text bounds.
-			mGuiManager.AddButtonBound ("Black", new Rectangle[]{TRect.sRects [(int)TRect.TType.TCooperateText]});
+			mGuiManager.AddButtonBound ("Black", new Rectangle[]{TRect.sRects [(int)TRect.TRectType.Cooperate]});
 			
 			// Main menu
 			TButtonGroup mainMenuGroup = new TButtonGroup();
-			mainMenuGroup.ButtonDirection = TButtonDirection.Y;
-			Rectangle menuTextRect = TRect.sRects[(int)TRect.TType.TArcadeText];
+			mainMenuGroup.ButtonDirection = TButtonDirection.Vertical;
+			Rectangle menuTextRect = TRect.sRects[(int)TRect.TRectType.Arcade];
 			Rectangle buttonRect = new Rectangle(mViewport.Width / 2 - menuTextRect.Width / 2, 
 				                                 mViewport.Height / 2, 
 												 menuTextRect.Width, menuTextRect.Height);
@@ -168,7 +168,7 @@ namespace ObneBex.Game
 			mainMenuGroup.AddButton(newButton);
 			newButton.PressEvent += StartArcade;
 
-			menuTextRect = TRect.sRects[(int)TRect.TType.TVersusText];
+			menuTextRect = TRect.sRects[(int)TRect.TRectType.Versus];
 			buttonRect = new Rectangle(mViewport.Width / 2 - menuTextRect.Width / 2, buttonRect.Y,
 				                       menuTextRect.Width, menuTextRect.Height);
 			buttonRect.Y += menuTextRect.Height + distance;
@@ -176,7 +176,7 @@ namespace ObneBex.Game
 			mainMenuGroup.AddButton(newButton);
 			newButton.PressEvent += StartVersus;
 
-			menuTextRect = TRect.sRects [(int)TRect.TType.TAdventureText];
+			menuTextRect = TRect.sRects [(int)TRect.TRectType.Adventure];
 			buttonRect = new Rectangle(mViewport.Width / 2 - menuTextRect.Width / 2, buttonRect.Y,
 													  menuTextRect.Width, menuTextRect.Height);
 			buttonRect.Y += menuTextRect.Height + distance;
@@ -184,7 +184,7 @@ namespace ObneBex.Game
 			mainMenuGroup.AddButton(newButton);
 			newButton.PressEvent += ToAdventureMap;
 
-			menuTextRect = TRect.sRects[(int)TRect.TType.TRecordText];
+			menuTextRect = TRect.sRects[(int)TRect.TRectType.HighestScores];
 			buttonRect = new Rectangle(mViewport.Width / 2 - menuTextRect.Width / 2, buttonRect.Y,
 											 menuTextRect.Width, menuTextRect.Height);
 			buttonRect.Y += menuTextRect.Height + distance;
@@ -192,7 +192,7 @@ namespace ObneBex.Game
 			mainMenuGroup.AddButton(newButton);
 			newButton.PressEvent += ToRecordState;
 			
-			menuTextRect = TRect.sRects[(int)TRect.TType.TExitText];
+			menuTextRect = TRect.sRects[(int)TRect.TRectType.Exit];
 			buttonRect = new Rectangle(mViewport.Width / 2 - menuTextRect.Width / 2, buttonRect.Y,
 											 menuTextRect.Width, menuTextRect.Height);
 			buttonRect.Y += menuTextRect.Height + distance;
@@ -208,14 +208,14 @@ namespace ObneBex.Game
 
 			// Arcade button
 			Point center = new Point(mViewport.Width / 2, mViewport.Height / 2);			
-			Rectangle textRect = TRect.sRects [(int)TRect.TType.TSingleText];
+			Rectangle textRect = TRect.sRects [(int)TRect.TRectType.Single];
 			mainMenuGroup = new TButtonGroup ();
 			newButton = new TButton (mGuiManager, "Single",
 				new Rectangle (center.X - textRect.Width / 2, center.Y,
 					textRect.Width, textRect.Height));
 			mainMenuGroup.AddButton (newButton);
 			newButton.PressEvent += StartSingleArcade;			
-			textRect = TRect.sRects [(int)TRect.TType.TCooperateText];
+			textRect = TRect.sRects [(int)TRect.TRectType.Cooperate];
 			newButton = new TButton (mGuiManager, "Cooperate",
 				new Rectangle (center.X - textRect.Width / 2, center.Y + 80,
 					textRect.Width, textRect.Height));
@@ -235,9 +235,9 @@ namespace ObneBex.Game
 				new Rectangle (0, 0, mViewport.Width, mViewport.Height),
 				Color.White);
 			mSpriteBatch.Draw (mInterfaceTexture, mTitleBackgronudDest,
-				TRect.sRects [(int)TRect.TType.TTitleBack], Color.White);
+				TRect.sRects [(int)TRect.TRectType.TitleBackground], Color.White);
 			mSpriteBatch.Draw (mInterfaceTexture, mTitleLeftTop,
-				TRect.sRects [(int)TRect.TType.TTitle], Color.White);
+				TRect.sRects [(int)TRect.TRectType.Title], Color.White);
 		}
 		
 		private void DrawFocusButton()
@@ -248,13 +248,13 @@ namespace ObneBex.Game
 				mGuiManager.GUILayout.IsVisible == true) {
 				TButton focusButton = mGuiManager.GUILayout.CurrentFocusButton;
 				Rectangle dest = focusButton.DestRect;
-				Rectangle source = TRect.sRects [(int)TRect.TType.TGreenRight];
+				Rectangle source = TRect.sRects [(int)TRect.TRectType.RightArrow];
 				int y = dest.Y + dest.Height / 2 - source.Height / 2;
 				mSpriteBatch.Draw (mInterfaceTexture,
 					new Vector2 (dest.X - source.Width, y),
 					source, Color.White);
 				mSpriteBatch.Draw (mInterfaceTexture, new Vector2 (dest.X + dest.Width, y),
-					TRect.sRects [(int)TRect.TType.TGreenLeft],
+					TRect.sRects [(int)TRect.TRectType.LeftArrow],
 					Color.White);
 			}
 		}
@@ -296,31 +296,31 @@ namespace ObneBex.Game
 			
 			// Center background
 			mSpriteBatch.Draw (mInterfaceTexture, centerfToAreaRect,
-				TRect.sRects[(int)TRect.TType.TMenuBackgroundCenter], Color.White);
+				TRect.sRects[(int)TRect.TRectType.FrameCenter], Color.White);
   
 			// Corners
-			Rectangle sourceRect = TRect.sRects [(int)TRect.TType.TMenuBackgroundLeftTop];
+			Rectangle sourceRect = TRect.sRects [(int)TRect.TRectType.FrameLeftTop];
 			Color color = Color.White;
 			// sourceRect is reused as the destination for the corners, so its size stays that of
 			// the left-top corner piece. All four corners are assumed to share that size.
 			sourceRect.X = centerfToAreaRect.X - sourceRect.Width;
 			sourceRect.Y = centerfToAreaRect.Y - sourceRect.Height;
 			mSpriteBatch.Draw (mInterfaceTexture, sourceRect,
-				TRect.sRects [(int)TRect.TType.TMenuBackgroundLeftTop],
+				TRect.sRects [(int)TRect.TRectType.FrameLeftTop],
 				color);
 			sourceRect.X = centerfToAreaRect.Right;
 			mSpriteBatch.Draw (mInterfaceTexture, sourceRect,
-				TRect.sRects [(int)TRect.TType.TMenuBackgroundRightTop],
+				TRect.sRects [(int)TRect.TRectType.FrameRightTop],
 				color);
 			// The order of the corner draws matters: each one moves only X or Y from the previous
 			// position, going clockwise from the left top.
 			sourceRect.Y = centerfToAreaRect.Bottom;
 			mSpriteBatch.Draw (mInterfaceTexture, sourceRect,
-				TRect.sRects [(int)TRect.TType.TMenuBackgroundRightBottom],
+				TRect.sRects [(int)TRect.TRectType.FrameRightBottom],
 				color);
 			sourceRect.X = centerfToAreaRect.X - sourceRect.Width;
 			mSpriteBatch.Draw (mInterfaceTexture, sourceRect,
-				TRect.sRects [(int)TRect.TType.TMenuBackgroundLeftBottom],
+				TRect.sRects [(int)TRect.TRectType.FrameLeftBottom],
 				color);
 
 			// Sides 
@@ -331,22 +331,22 @@ namespace ObneBex.Game
 				centerfToAreaRect.Width, 
 				sourceRect.Height);
 			mSpriteBatch.Draw (mInterfaceTexture, topSide,
-				TRect.sRects [(int)TRect.TType.TMenuBackgroundTop],
+				TRect.sRects [(int)TRect.TRectType.FrameTop],
 				color);
 			topSide.Y = centerfToAreaRect.Bottom;
 			mSpriteBatch.Draw (mInterfaceTexture, topSide,
-				TRect.sRects [(int)TRect.TType.TMenuBackgroundBottom],
+				TRect.sRects [(int)TRect.TRectType.FrameBottom],
 				color);
 			Rectangle side = new Rectangle (centerfToAreaRect.X - sourceRect.Width,
 				centerfToAreaRect.Y,
 				sourceRect.Width, 
 				centerfToAreaRect.Height);
 			mSpriteBatch.Draw (mInterfaceTexture, side,
-				TRect.sRects [(int)TRect.TType.TMenuBackgroundLeft],
+				TRect.sRects [(int)TRect.TRectType.FrameLeft],
 				color);
 			side.X = centerfToAreaRect.Right;
 			mSpriteBatch.Draw (mInterfaceTexture, side,
-				TRect.sRects [(int)TRect.TType.TMenuBackgroundRight],
+				TRect.sRects [(int)TRect.TRectType.FrameRight],
 				color);
 		}
 		

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using Burst.Scene;
 using Burst.Graphics;
-using Burst.Scene.Trigger;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;

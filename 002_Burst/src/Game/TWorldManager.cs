@@ -1,7 +1,7 @@
 using System;
 
 using Burst.Graphics;
-using Burst.System;
+using Burst.Utility;
 using Burst.Scene;
 
 namespace Burst.Game

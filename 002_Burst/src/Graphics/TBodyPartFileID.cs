@@ -2,7 +2,6 @@ using System;
 
 using Burst.Scene;
 using Burst.Game;
-using Burst.Math;
 
 namespace Burst.Graphics
 {

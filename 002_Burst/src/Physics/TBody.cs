@@ -120,7 +120,7 @@ namespace Burst.Physics
                 float tLast = 0;
 
                 // first, check the AABBs of the two bodies to see if they collide
-                if (Collision.TCollisionHelper.AABBSweep(ref bodies[i].mAABB, ref mAABB, mVelocity, dt, out tFirst, out tLast))
+                if (Collision.TCollisionHelper.AABBSweep(ref bodies[i].mAABB, ref mAABB, mVelocity, dt, ref tFirst, ref tLast))
                 {
                     // if the body has valid children shapes, go on to check the collisions between shapes
                     if (bodies[i].mBodies.Count > 0)
@@ -164,7 +164,7 @@ namespace Burst.Physics
                 float tLast = 0;
 
                 // first, check the AABBs of the two bodies to see if they collide
-                if (Collision.TCollisionHelper.AABBSweep(ref bodies[i].mAABB, ref mAABB, mVelocity, dt, out tFirst, out tLast))
+                if (Collision.TCollisionHelper.AABBSweep(ref bodies[i].mAABB, ref mAABB, mVelocity, dt, ref tFirst, ref tLast))
                 {
                     // if the body has valid children shapes, go on to check the collisions between shapes
                     if (bodies[i].mBodies.Count > 0)

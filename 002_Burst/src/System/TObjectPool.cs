@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 
-namespace Burst.System
+namespace Burst.Utility
 {
     public class TObjectPool<T> where T : new()
     {
