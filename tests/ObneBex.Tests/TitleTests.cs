@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 using ObneBex.Game;
 
@@ -24,6 +26,70 @@ namespace ObneBex.Tests
                 foreach (TRect.TRectType type in new[] { TRect.TRectType.Title, TRect.TRectType.Arcade,
                     TRect.TRectType.Versus, TRect.TRectType.Adventure, TRect.TRectType.HighestScores, TRect.TRectType.Exit })
                     Assert.Contains(draws, d => d.Source.Equals(TRect.sRects[(int)type]));
+            }
+        }
+
+        [Fact]
+        public void RecordShowsTheSavedTableRowByRowAndLeadsBack()
+        {
+            string names = string.Concat(Enumerable.Range(0, 10).Select(i => "<string>N" + i + "</string>"));
+            string scores = string.Concat(Enumerable.Range(0, 10).Select(i => "<double>" + (1000 - i) + "</double>"));
+            using (GameDriver driver = new GameDriver("<?xml version=\"1.0\"?><THighScoreData><PlayerNames>" + names +
+                "</PlayerNames><Scores>" + scores + "</Scores><Count>10</Count></THighScoreData>"))
+            {
+                driver.WaitFor<TTittleState>();
+                driver.Press("Down");
+                driver.Press("Down");
+                driver.Press("Down");
+                driver.Press("Enter");
+                driver.WaitFor<TShowResultState>();
+                Assert.Equal(Enumerable.Range(0, 10).Select(i => "N" + i), driver.DrawnTexts());
+
+                // Each press lands one more row; after the last row a press goes back.
+                for (int i = 0; i < 11 && driver.State is TShowResultState; i++)
+                    driver.Press("Z");
+                driver.Press("Enter");
+                driver.WaitFor<TTittleState>();
+            }
+        }
+
+        [Fact]
+        public void TitleMenuMovesBacksOutOfArcadeAndKeepsCooperateForTwoPads()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.WaitFor<TTittleState>();
+                driver.Press("Enter");
+                driver.Frames(60);
+                driver.Press("Escape");
+                driver.Press("Down");
+                driver.Press("Down");
+                driver.Press("Up");
+                driver.Press("Enter");
+                driver.WaitFor<TVersusSetupState>();
+            }
+            // Cooperate is chosen with one pad (disabled: the title stays), then with two.
+            foreach (string[] pads in new[] { new[] { "Pad1" }, new[] { "Pad1", "Pad2" } })
+                using (GameDriver driver = new GameDriver())
+                {
+                    driver.Press(pads);
+                    driver.WaitFor<TTittleState>();
+                    driver.Press("Pad1.A");
+                    driver.Frames(60);
+                    driver.Press("Pad1.DPadDown");
+                    driver.Press("Pad1.A");
+                    driver.Frames(30);
+                    Assert.Equal(pads.Length == 2, driver.State is TArcadeState);
+                }
+        }
+
+        [Fact]
+        public void ExitEndsTheRun()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                Console.SetIn(new StringReader("30\nDown\n\nDown\n\nDown\n\nDown\n\nEnter\n"));
+                Assert.True(Task.Run(() => driver.Game.Run()).Wait(TimeSpan.FromSeconds(30)));
             }
         }
     }
