@@ -710,9 +710,9 @@ namespace ObneBex.Game
                 TSaveData.HighScoreData.AltarOfEndGrade[mCurrentLevel]
                  = Math.Max(mRank, TSaveData.HighScoreData.AltarOfEndGrade[mCurrentLevel]);
             }
-            // Set to this level plus one on every clear, so replaying an earlier level lowers the
-            // recorded progress.
-            TSaveData.HighScoreData.TowerClearLevel[(int)mAltarType] = mCurrentLevel + 1;
+            // Keeps the highest level reached, so replaying an earlier level never locks later ones.
+            TSaveData.HighScoreData.TowerClearLevel[(int)mAltarType]
+                = Math.Max(mCurrentLevel + 1, TSaveData.HighScoreData.TowerClearLevel[(int)mAltarType]);
         }
 
         private void ProcessExit()
