@@ -412,9 +412,14 @@ namespace ObneBex.Game
         // De-seal local player's grid, called when mLevel - 1 didn't cover matched gems
         public void DeSeal()
         {
-            // Needs at least one level. A sealed level of 0 still passes this check.
+            // Needs at least one level. A sealed level of 0 still passes this check. Like sealing,
+            // it costs the level and any partial mana: a full bar kept would win the level back.
             if (mManaLevel < 1 || mGrid.SealedLevel < 0) return;
             mManaLevel--;
+
+            mMana = 0.0f;
+            mManaRatio = 0.0f;
+            mManaTargetRatio = 0.0f;
 
             AddSpell(this);
         }
