@@ -564,6 +564,7 @@ namespace ObneBex.Game
 
             mIsMovingLeft = false;
             mIsMovingRight = false;
+            mIsFastFalling = false;
             mIsRotateCW = false;
             mIsRotateCCW = false;
 
