@@ -140,6 +140,40 @@ namespace ObneBex.Tests
         }
 
         [Fact]
+        public void CooperateStageWithTwoPadsDrivingTwoBoards()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.WaitFor<TTittleState>();
+                Hold(driver, 1, "Pad1", "Pad2");
+                driver.Press("Pad1.A"); // Arcade
+                driver.Frames(60);
+                driver.Press("Pad1.DPadDown");
+                driver.Press("Pad1.A"); // Cooperate
+                TArcadeState stage = driver.WaitFor<TArcadeState>(300);
+                driver.Frames(250);
+                TPlayer first = World(stage).GetPlayers(0)[0], second = World(stage).GetPlayers(0)[1];
+                Hold(driver, 20, "Pad1.DPadLeft", "Pad2.DPadRight");
+                Assert.Equal(0, first.Grid.FallingGemGroup.Gems[1].mPoint.X);
+                Assert.Equal(4, second.Grid.FallingGemGroup.Gems[1].mPoint.X);
+
+                // Pause, Player2 Controller, Right to pad 3, apply, resume: pad 3 drives the second board.
+                Hold(driver, 1, "Pad3");
+                foreach (string button in new[] { "Start", "DPadDown", "DPadDown", "A", "DPadRight", "A", "Start" })
+                    driver.Press("Pad1." + button);
+                Hold(driver, 20, "Pad3.DPadLeft");
+                Assert.Equal(2, second.Grid.FallingGemGroup.Gems[1].mPoint.X);
+                Assert.Equal(0, first.Grid.FallingGemGroup.Gems[1].mPoint.X);
+
+                // The result panel lists both players in its column.
+                Win(driver, stage);
+                int column = driver.Game.Viewport.Width / 2 - 180;
+                foreach (TRect.TRectType type in new[] { TRect.TRectType.Player1, TRect.TRectType.Player2 })
+                    Assert.Contains(driver.Game.GraphicsDevice.Draws, d => d.Source.Equals(TRect.sRects[(int)type]) && d.Destination.X == column);
+            }
+        }
+
+        [Fact]
         public void NewFallingGroupStartsWithoutFastFall()
         {
             TGemGroup group = new TPlayer().Grid.FallingGemGroup;
