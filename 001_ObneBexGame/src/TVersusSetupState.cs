@@ -153,7 +153,7 @@ namespace ObneBex.Game
             {
                 StringBuilder strBuilder2 = new StringBuilder();
                 strBuilder2.Append(sTimeLimit[mTimeIndex]);
-                strBuilder2.Append(" mintues");
+                strBuilder2.Append(" minutes");
 
                 mSpriteBatch.DrawString(mFont, strBuilder2,
                     new Vector2(mLefTops[0].X + 250, mLefTops[0].Y), Color.White);
