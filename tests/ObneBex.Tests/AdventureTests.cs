@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
@@ -28,7 +27,7 @@ namespace ObneBex.Tests
             d.Press("Enter");
             TAdvState level = d.WaitFor<TAdvState>();
             d.Frames(300);
-            var player = (TPlayer)typeof(TAdvState).GetField("mPlayer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(level);
+            TPlayer player = GameDriver.Field<TPlayer>(level, "mPlayer");
             player.InitScore(2000);
             d.Frames(120);
         }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -13,18 +12,7 @@ namespace ObneBex.Tests
 {
     public class ArcadeTests
     {
-        static T Field<T>(object owner, string name)
-        {
-            for (Type type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-                if (field != null)
-                    return (T)field.GetValue(owner);
-            }
-            throw new ArgumentException(name);
-        }
-
-        static TWorld World(TGameState stage) { return Field<TWorld>(stage, "mWorld"); }
+        static TWorld World(TGameState stage) { return GameDriver.Field<TWorld>(stage, "mWorld"); }
 
         static void Hold(GameDriver driver, int frames, params string[] names)
         {
@@ -82,12 +70,12 @@ namespace ObneBex.Tests
                 driver.Press("Z");
                 Assert.Contains(driver.Game.GraphicsDevice.Draws, d => d.Source.Equals(TRect.sRects[(int)TRect.TRectType.Bonus]));
                 Assert.Contains("Press A to Next Stage", driver.DrawnTexts());
-                float[] bonus = Field<float[]>(stage, "mBonus");
+                float[] bonus = GameDriver.Field<float[]>(stage, "mBonus");
                 Assert.True(bonus[1] > 40000);
                 double carried = player.Score + (double)(bonus[0] + bonus[1]);
                 driver.Press("Z");
                 TArcadeState second = Next<TArcadeState>(driver, stage);
-                Assert.Equal(1, Field<int>(second, "mCurrentLevel"));
+                Assert.Equal(1, GameDriver.Field<int>(second, "mCurrentLevel"));
                 Assert.Equal(2, World(second).GetPlayers(1).Count);
                 player = World(second).GetPlayers(0)[0];
                 Assert.Equal(carried, player.Score);
@@ -101,7 +89,7 @@ namespace ObneBex.Tests
                 Assert.Contains(driver.Game.GraphicsDevice.Draws, d => d.Source.Equals(TRect.sRects[(int)TRect.TRectType.Retry]));
                 driver.Press("Enter");
                 TArcadeState retried = Next<TArcadeState>(driver, second);
-                Assert.Equal(1, Field<int>(retried, "mCurrentLevel"));
+                Assert.Equal(1, GameDriver.Field<int>(retried, "mCurrentLevel"));
                 Assert.Equal(carried, World(retried).GetPlayers(0)[0].Score);
 
                 // No goes back to the title.

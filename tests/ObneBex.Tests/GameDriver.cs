@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using Burst.Game;
@@ -74,6 +75,20 @@ namespace ObneBex.Tests
                     return (T)State;
             }
             throw new Xunit.Sdk.XunitException("Expected " + typeof(T).Name + ", got " + State.GetType().Name);
+        }
+
+        /// <summary>
+        /// Reads a private field of a screen or other game object, declared on it or a base class.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+            }
+            throw new ArgumentException(name);
         }
 
         public string[] DrawnTexts()

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Xunit;
 using ObneBex.Game;
 
@@ -9,16 +8,6 @@ namespace ObneBex.Tests
 {
     public class VersusTests
     {
-        static T Field<T>(object state, string name)
-        {
-            for (Type t = state.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
-                if (f != null) return (T)f.GetValue(state);
-            }
-            throw new ArgumentException(name);
-        }
-
         static void Press(GameDriver driver, params string[] buttons)
         {
             foreach (string button in buttons)
@@ -28,7 +17,7 @@ namespace ObneBex.Tests
         // Plays on until a side has lost and the end menu is up (after the 2 s end delay).
         static TWorld PlayToEnd(GameDriver driver, TFreeBattleState battle)
         {
-            TWorld world = Field<TWorld>(battle, "mWorld");
+            TWorld world = GameDriver.Field<TWorld>(battle, "mWorld");
             for (int i = 0; i < 60 * 300 && !(world.IsTeamLose[0] || world.IsTeamLose[1]); i++)
                 driver.Frames(1);
             driver.Frames(150);
@@ -53,12 +42,12 @@ namespace ObneBex.Tests
                 Press(driver, "DPadDown", "A");
 
                 TFreeBattleState battle = driver.WaitFor<TFreeBattleState>();
-                TWorld world = Field<TWorld>(battle, "mWorld");
+                TWorld world = GameDriver.Field<TWorld>(battle, "mWorld");
                 Assert.Equal(TPlayer.TRole.Player1, world.GetPlayers(0).Single().Role);
                 Assert.Equal(TPlayer.TRole.Com, world.GetPlayers(1).Single().Role);
-                Assert.Equal(TimeSpan.FromMinutes(5), Field<TimeSpan>(battle, "mTimeRemain"));
-                Assert.Equal(TAIController.TLevel.Hard, Field<List<TAIController>>(battle, "mAIControllers").Single().Level);
-                Assert.Equal(0, Field<List<TPlayerController>>(battle, "mPlayerControllers").Single().GamePadIndex);
+                Assert.Equal(TimeSpan.FromMinutes(5), GameDriver.Field<TimeSpan>(battle, "mTimeRemain"));
+                Assert.Equal(TAIController.TLevel.Hard, GameDriver.Field<List<TAIController>>(battle, "mAIControllers").Single().Level);
+                Assert.Equal(0, GameDriver.Field<List<TPlayerController>>(battle, "mPlayerControllers").Single().GamePadIndex);
             }
         }
 
@@ -85,7 +74,7 @@ namespace ObneBex.Tests
                 Press(driver, "A");
                 TFreeBattleState again = driver.WaitFor<TFreeBattleState>();
                 Assert.NotSame(battle, again);
-                Assert.Equal(TimeSpan.FromMinutes(5), Field<TimeSpan>(again, "mTimeRemain"));
+                Assert.Equal(TimeSpan.FromMinutes(5), GameDriver.Field<TimeSpan>(again, "mTimeRemain"));
 
                 PlayToEnd(driver, again);
                 Press(driver, "DPadDown", "A");

@@ -14,32 +14,27 @@ namespace Burst.Physics.Collision
             enterTime = 0.0f;
             exitTime = 1.0f;
             Vector3 move = velocity * dt;
-            float[] selfMin = { self.Min.X, self.Min.Y, self.Min.Z };
-            float[] selfMax = { self.Max.X, self.Max.Y, self.Max.Z };
-            float[] otherMin = { other.Min.X, other.Min.Y, other.Min.Z };
-            float[] otherMax = { other.Max.X, other.Max.Y, other.Max.Z };
-            float[] d = { move.X, move.Y, move.Z };
+            return SweepAxis(self.Min.X, self.Max.X, other.Min.X, other.Max.X, move.X, ref enterTime, ref exitTime)
+                && SweepAxis(self.Min.Y, self.Max.Y, other.Min.Y, other.Max.Y, move.Y, ref enterTime, ref exitTime)
+                && SweepAxis(self.Min.Z, self.Max.Z, other.Min.Z, other.Max.Z, move.Z, ref enterTime, ref exitTime);
+        }
 
-            for (int i = 0; i < 3; i++)
+        // Narrows the contact times to the part of the step where the two spans overlap on one
+        // axis; false when they never do.
+        private static bool SweepAxis(float selfMin, float selfMax, float otherMin, float otherMax,
+            float move, ref float enterTime, ref float exitTime)
+        {
+            if (move == 0)
+                return selfMax >= otherMin && selfMin <= otherMax;
+            float t0 = (otherMin - selfMax) / move;
+            float t1 = (otherMax - selfMin) / move;
+            if (t0 > t1)
             {
-                if (d[i] == 0)
-                {
-                    if (selfMax[i] < otherMin[i] || selfMin[i] > otherMax[i])
-                        return false;
-                    continue;
-                }
-                float t0 = (otherMin[i] - selfMax[i]) / d[i];
-                float t1 = (otherMax[i] - selfMin[i]) / d[i];
-                if (t0 > t1)
-                {
-                    float t = t0; t0 = t1; t1 = t;
-                }
-                enterTime = MathHelper.Max(enterTime, t0);
-                exitTime = MathHelper.Min(exitTime, t1);
-                if (enterTime > exitTime)
-                    return false;
+                float t = t0; t0 = t1; t1 = t;
             }
-            return true;
+            enterTime = MathHelper.Max(enterTime, t0);
+            exitTime = MathHelper.Min(exitTime, t1);
+            return enterTime <= exitTime;
         }
     }
 }

@@ -22,7 +22,6 @@ namespace Microsoft.Xna.Framework.Content
 
         public virtual T Load<T>(string assetName)
         {
-            if (string.IsNullOrEmpty(assetName)) throw new ArgumentNullException(nameof(assetName));
             if (loaded.TryGetValue(assetName, out object asset) && asset is T cached) return cached;
             T created = ReadAsset<T>(assetName, null);
             loaded[assetName] = created;
