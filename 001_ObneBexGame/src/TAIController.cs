@@ -100,7 +100,7 @@ namespace ObneBex.Game
             mAccumulatedTime += dt;
             // Choose a new target only while no target is held and the grid is idle, so the choice
             // is made once per group on a stable board.
-            if (!mHasConfirmColumn && (!mPlayer.Grid.IsUpdating))
+            if (!mHasConfirmColumn && (!mPlayer.Grid.IsUpdating) && (!mPlayer.Grid.HasFreeFallingGems))
             {
                 UpdateBuilder();
             }

@@ -103,6 +103,7 @@ namespace ObneBex.Game
         public override void OnExit()
         {
             base.OnExit();
+            mSpriteBatch.Dispose();
         }
 
         public override void Update(float dt)
@@ -138,7 +139,7 @@ namespace ObneBex.Game
             base.DrawInterface(dt);
 
             mSpriteBatch.Begin();
-            mSpriteBatch.Draw(mBackgroundTexture, new Rectangle(0, 0, mViewport.Width, mViewport.Height), Color.White);
+            mSpriteBatch.Draw(mBackgroundTexture, new Rectangle(0, 0, mViewport.Width, mViewport.Height), mBackgroundSrcRect, Color.White);
 
             DrawFocusButton();
 

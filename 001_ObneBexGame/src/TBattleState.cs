@@ -113,6 +113,7 @@ namespace ObneBex.Game
         public override void OnExit()
         {
             base.OnExit();
+            mSpriteBatch.Dispose();
         }
 
         /// <summary>
@@ -630,7 +631,7 @@ namespace ObneBex.Game
             aWorldEmitter.AngularSpeed2 = 5.0f;
             aWorldEmitter.EmitCount = 10;
             aWorldEmitter.StartColor = Color.Tomato;
-            aWorldEmitter.StartColor = Color.Orange;
+            aWorldEmitter.EndColor = Color.Orange;
 
             aWorldEmitter = new TParticleEmitter(aWorldEmitter);
             aWorldParticleEmitter[1] = aWorldEmitter;
@@ -644,14 +645,14 @@ namespace ObneBex.Game
             aWorldEmitter.AngularSpeed2 = 5.0f;
             aWorldEmitter.EmitCount = 2;
             aWorldEmitter.StartColor = Color.DarkGreen;
-            aWorldEmitter.StartColor = Color.Turquoise;
+            aWorldEmitter.EndColor = Color.Turquoise;
 
             aWorldEmitter = new TParticleEmitter(mOverflowEmitter);
             aWorldParticleEmitter[2] = aWorldEmitter;
             mGemParticleSystem.AddEmitter(aWorldEmitter);
             aWorldEmitter.EmitCount = 6;
             aWorldEmitter.StartColor = Color.Blue;
-            aWorldEmitter.StartColor = Color.DarkBlue;
+            aWorldEmitter.EndColor = Color.DarkBlue;
             
             aWorldEmitter = new TParticleEmitter(mOverflowEmitter);
             aWorldParticleEmitter[3] = aWorldEmitter;
@@ -660,7 +661,7 @@ namespace ObneBex.Game
             aWorldEmitter.Velocity1 = -mOverflowEmitter.Velocity1;
             aWorldEmitter.Velocity2 = -mOverflowEmitter.Velocity2;
             aWorldEmitter.StartColor = Color.Blue;
-            aWorldEmitter.StartColor = Color.DarkBlue;
+            aWorldEmitter.EndColor = Color.DarkBlue;
             
             mWorld.ParticleEmitters = aWorldParticleEmitter;
         }

@@ -134,9 +134,8 @@ namespace ObneBex.Game
 			if (mFreezeTime > 0)
 			{
 				mFreezeTime -= dt;
-				// Starts at column 1, so column 0 never emits. The emitter uses a Y-up space,
-				// hence the negated Y.
-				for (int i = 1; i < mColumnCount; i++)
+				// The emitter uses a Y-up space, hence the negated Y.
+				for (int i = 0; i < mColumnCount; i++)
 				{
 					Vector3 emitPoint = new Vector3(mColumns[i].GetGem(mColumns[i].mMaxGemHeight).mBlendedPosition, 0);
 					emitPoint.Y *= -1;

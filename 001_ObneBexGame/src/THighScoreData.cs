@@ -60,10 +60,11 @@ namespace ObneBex.Game
             // Get the path of the save game.
             string filename = Path.Combine(container.Path, fileName);
 
-            // Open the file, creating it if necessary.
-            FileStream stream = File.Open(filename, FileMode.Create);
+            FileStream stream = null;
             try
             {
+                // Open the file, creating it if necessary.
+                stream = File.Open(filename, FileMode.Create);
                 // Convert the object to XML data and put it in the stream.
                 XmlSerializer serializer = new XmlSerializer(typeof(THighScoreData));
                 serializer.Serialize(stream, data);
@@ -71,11 +72,12 @@ namespace ObneBex.Game
             finally
             {
                 // Close the file.
-                stream.Close();
-            }
+                if (stream != null)
+                    stream.Close();
 
-            // Dispose the container, to commit changes.
-            container.Dispose();
+                // Dispose the container, to commit changes.
+                container.Dispose();
+            }
         }
 
 
@@ -116,10 +118,10 @@ namespace ObneBex.Game
                 {
                     // Close the file.
                     stream.Close();
-                }
 
-                // Dispose the container, to commit changes.
-                container.Dispose();
+                    // Dispose the container, to commit changes.
+                    container.Dispose();
+                }
 
 
                 return data;

@@ -137,6 +137,7 @@ namespace ObneBex.Game
         public override void OnExit()
         {
             base.OnExit();
+            mSpriteBatch.Dispose();
         }
 
         public override void Update(float dt)
@@ -215,7 +216,7 @@ namespace ObneBex.Game
             tRect.Y = rect.Bottom;
             mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[67], color);
 
-            tRect = new Rectangle(rect.X - tRect.Width, rect.Y, tRect.Width, rect.Height);
+            tRect = new Rectangle(rect.X - TRect.sRects[60].Width, rect.Y, TRect.sRects[60].Width, rect.Height);
             mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[63], color);
 
             tRect.X = rect.Right;

@@ -82,6 +82,7 @@ namespace ObneBex.Game
 		public override void OnExit()
 		{
 			base.OnExit ();
+			mSpriteBatch.Dispose();
 		}
 		
 		// Update the state

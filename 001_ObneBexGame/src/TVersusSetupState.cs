@@ -91,6 +91,7 @@ namespace ObneBex.Game
         public override void OnExit()
         {
             base.OnExit();
+            mSpriteBatch.Dispose();
         }
 
         public override void Update(float dt)

@@ -18,10 +18,10 @@ namespace Microsoft.Xna.Framework.Graphics
         public Color Color { get; }
     }
 
-    public class SpriteBatch
+    public class SpriteBatch : IDisposable
     {
         private readonly GraphicsDevice device;
-        private bool begun;
+        private bool begun, disposed;
 
         public SpriteBatch(GraphicsDevice graphicsDevice)
         {
@@ -32,9 +32,12 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode)
         {
+            if (disposed) throw new ObjectDisposedException(nameof(SpriteBatch));
             if (begun) throw new InvalidOperationException("Begin cannot be called again until End has been called.");
             begun = true;
         }
+
+        public void Dispose() { disposed = true; }
 
         public void End()
         {
