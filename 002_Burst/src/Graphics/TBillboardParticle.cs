@@ -45,21 +45,21 @@ namespace Burst.Graphics
 
         public static bool operator !=(TBillboardParticleBase left, TBillboardParticleBase right)
         {
-            // Equality compares only OR-combined hash codes, so distinct particles can compare
-            // equal.
-            return (left.GetHashCode() != right.GetHashCode());
+            // Equality compares every field; equal hash codes alone do not make particles equal.
+            return !(left == right);
         }
 
         public static bool operator ==(TBillboardParticleBase left, TBillboardParticleBase right)
         {
-            return (left.GetHashCode() == right.GetHashCode());
+            return (left.mPosition.Equals(right.mPosition) && left.mColor.Equals(right.mColor) &&
+                    left.mTexCoordAndSize.Equals(right.mTexCoordAndSize) &&
+                    left.mLastPosition.Equals(right.mLastPosition) && left.mNormalAndRotation.Equals(right.mNormalAndRotation));
         }
 
         public override bool Equals(object obj)
         {
-            // A cast of a non-particle object throws InvalidCastException and null throws
-            // NullReferenceException, instead of returning false.
-            return (this == (TBillboardParticleBase)obj);
+            // Null or a non-particle object is not equal.
+            return (obj is TBillboardParticleBase && this == (TBillboardParticleBase)obj);
         }
 
         public override int GetHashCode()

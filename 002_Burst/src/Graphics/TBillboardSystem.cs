@@ -234,11 +234,12 @@ namespace Burst.Graphics
             {
                 // 데이터 초기화
                 billboard = mFreeBillboards.Pop();
-                // normalAndRotation is passed only to a newly constructed billboard. ResetValues
-                // here receives position, color and size.
+                // ResetValues takes position, color and size; the given normal and rotation are
+                // set after it, as a newly constructed billboard gets them.
                 billboard.ResetValues(position,
                                         color,
                                         size);
+                billboard.mNormalAndRotation = normalAndRotation;
                 billboard.mIsActive = true;
             }
             else
@@ -348,11 +349,12 @@ namespace Burst.Graphics
             set 
             { 
                 mAlignMode = value;
-                // A fresh clone is loaded for the new mode, and only Texture is re-set on it.
-                // IsTrailMode and TrailLength keep the loaded effect's values until their setters
-                // run again.
+                // A fresh clone is loaded for the new mode, and Texture, IsTrailMode and
+                // TrailLength are re-set on it.
                 mEffect = mContentManager.Load<Effect>(sEffectFiles[(Int32)mAlignMode]).Clone(mGraphicsDevice);
                 mEffect.Parameters["Texture"].SetValue(mTexture);
+                mEffect.Parameters["IsTrailMode"].SetValue(mIsTrailMode);
+                mEffect.Parameters["TrailLength"].SetValue(mTrailLength);
             }
         }
 
@@ -387,8 +389,8 @@ namespace Burst.Graphics
             {
                 mTrailLength = value;
 
-                // Only the current effect receives this value. A later AlignMode change replaces
-                // the effect.
+                // Only the current effect receives this value. A later AlignMode change sets it
+                // again on the new effect.
                 mEffect.Parameters["TrailLength"].SetValue(mTrailLength);
             }
         }

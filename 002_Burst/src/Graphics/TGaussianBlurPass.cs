@@ -78,8 +78,6 @@ namespace Burst.Graphics
                 {
                     mEffect.Parameters["sampleWeights"].SetValue(mSampleWeightsV);
                     mEffect.Parameters["sampleOffsets"].SetValue(mSampleOffsetsV);
-                    mEffect.Parameters["sampleWeights"].SetValue(mSampleWeightsH);
-                    mEffect.Parameters["sampleOffsets"].SetValue(mSampleOffsetsH);
                     // Parameters changed between pass.Begin and pass.End only reach the device
                     // after CommitChanges.
                     mEffect.CommitChanges();

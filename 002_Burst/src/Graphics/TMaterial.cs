@@ -113,16 +113,20 @@ namespace Burst.Graphics
         {
             // Pushes the cached field values into the current effect instance. It runs from the
             // constructor and from the EffectInstance setter, so a new effect starts with this
-            // material's colours, diffuse texture and flags.
+            // material's colours, textures, specular factor and flags.
             mEffectInstance.Parameters["diffuseTexture"].SetValue(mDiffuseTexture);
             mEffectInstance.Parameters["hasDiffuseTexture"].SetValue(mDiffuseTexture != null);
+            mEffectInstance.Parameters["specularTexture"].SetValue(mSpecularTexture);
             mEffectInstance.Parameters["hasSpecularTexture"].SetValue(mSpecularTexture != null);
+            mEffectInstance.Parameters["envTexture"].SetValue(mEnvTexture);
+            mEffectInstance.Parameters["useIBL"].SetValue(mEnvTexture != null);
 
             mEffectInstance.Parameters["diffuseColor"].SetValue(mDiffuseColor.ToVector4());
             mEffectInstance.Parameters["specularColor"].SetValue(mSpecularColor.ToVector4());
             mEffectInstance.Parameters["emissiveColor"].SetValue(mEmissiveColor.ToVector4());
 
             mEffectInstance.Parameters["specularPower"].SetValue(mSpecularPower);
+            mEffectInstance.Parameters["specularFactor"].SetValue(mSpecularFactor);
             mEffectInstance.Parameters["alpha"].SetValue(mAlpha);
         }
 
@@ -379,9 +383,15 @@ namespace Burst.Graphics
             set
             {
                 // The assigned effect is cloned, so later changes to the caller's effect do not
-                // reach this material. The cached values are then re-bound to the clone.
+                // reach this material. The cached values and shadow handles are then re-bound to
+                // the clone.
                 mEffectInstance = value.Clone(mGraphicsDevice);
                 BindAllParameters();
+                mIsShadowEnabledParameter = mEffectInstance.Parameters["isShadowEnabled"];
+                mLightViewProjectionParameter = mEffectInstance.Parameters["lightViewProjection"];
+                mLightPositionParameter = mEffectInstance.Parameters["lightPosition"];
+                mFarPlaneDistParameter = mEffectInstance.Parameters["farPlaneDist"];
+                mLightDepthTextureParameter = mEffectInstance.Parameters["lightDepthTexture"];
             }
         }
 

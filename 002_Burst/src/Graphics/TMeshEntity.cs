@@ -58,8 +58,8 @@ namespace Burst.Graphics
         }
 
         /// <summary>
-        /// Draws every part with the caller's effect, which must expose a "World" parameter; only
-        /// the parent's world transform is used here, not mLocalTransform.
+        /// Draws every part with the caller's effect, which must expose a "World" parameter; the
+        /// world matrix is mLocalTransform times the parent's world transform, as in the normal draw.
         /// </summary>
         public override void Draw(GraphicsDevice device, Effect effect)
         {
@@ -77,7 +77,7 @@ namespace Burst.Graphics
 
                     // Set world matrix for the mesh.
                     effect.Parameters["World"].SetValue(
-                        mParentNode.WorldTransform);
+                        mLocalTransform * mParentNode.WorldTransform);
 
                     // Commit the adjusted world matrix.
                     effect.CommitChanges();
@@ -99,14 +99,14 @@ namespace Burst.Graphics
         }
 
         /// <summary>
-        /// Merges into the existing sphere rather than replacing it, so assigning a new model keeps
-        /// the old model's extent in the sphere.
+        /// Starts again from an empty sphere, so assigning a new model drops the old model's extent.
         /// </summary>
         private void UpdateBoundingSphere()
         {
             if (mModel == null)
                 return;
 
+            mBoundingSphere = new BoundingSphere();
             foreach (ModelMesh mesh in mModel.Meshes)
             {
                 mBoundingSphere = BoundingSphere.CreateMerged(mBoundingSphere,
@@ -144,7 +144,7 @@ namespace Burst.Graphics
                 for (int meshPartIndex = 0; meshPartIndex < mModel.Meshes[meshIndex].MeshParts.Count; meshPartIndex++)
                 {
                     BasicEffect baseEffect =
-                        mModel.Meshes[meshIndex].Effects[meshPartIndex] as BasicEffect;
+                        mModel.Meshes[meshIndex].MeshParts[meshPartIndex].Effect as BasicEffect;
 
                     System.Text.StringBuilder materialKey = new System.Text.StringBuilder(meshFileID);
                     materialKey.Append(meshIndex.ToString());
@@ -196,7 +196,7 @@ namespace Burst.Graphics
                     newMaterial.SetInstanceModel(mModel.Meshes[meshIndex], meshPartIndex);
 
                     BasicEffect baseEffect =
-                        mModel.Meshes[meshIndex].Effects[meshPartIndex] as BasicEffect;
+                        mModel.Meshes[meshIndex].MeshParts[meshPartIndex].Effect as BasicEffect;
 
                     SetupMaterial(newMaterial, baseEffect);
                 }
@@ -229,7 +229,7 @@ namespace Burst.Graphics
                     newMaterial.SetInstanceModel(mModel.Meshes[meshIndex], meshPartIndex);
 
                     BasicEffect baseEffect =
-                        mModel.Meshes[meshIndex].Effects[meshPartIndex] as BasicEffect;
+                        mModel.Meshes[meshIndex].MeshParts[meshPartIndex].Effect as BasicEffect;
 
                     SetupMaterial(newMaterial, baseEffect);
                 }
@@ -262,7 +262,7 @@ namespace Burst.Graphics
                     newMaterial.SetInstanceModel(mModel.Meshes[meshIndex], meshPartIndex);
 
                     BasicEffect baseEffect =
-                        mModel.Meshes[meshIndex].Effects[meshPartIndex] as BasicEffect;
+                        mModel.Meshes[meshIndex].MeshParts[meshPartIndex].Effect as BasicEffect;
                     SetupMaterial(newMaterial, baseEffect);
                 }
             }
@@ -303,9 +303,9 @@ namespace Burst.Graphics
 
         #region Get Model Bounding Box
         /// <summary>
-        /// Reads the whole vertex buffer as raw bytes and assumes position is the first three
-        /// floats of each vertex. A model with no vertices leaves min at MaxValue and max at
-        /// MinValue.
+        /// Reads each part's vertices from the mesh vertex buffer as raw bytes and assumes position
+        /// is the first three floats of each vertex. A model with no vertices leaves min at
+        /// MaxValue and max at MinValue.
         /// </summary>
         public static BoundingBox GetmodelBB(Model model)
         {
@@ -323,13 +323,14 @@ namespace Burst.Graphics
 
                     int vertexCount = meshPart.NumVertices;
 
-                    // Sized from this part's vertex count, but GetData fills from the start of the
-                    // mesh buffer, so only the leading vertices of the shared buffer are scanned.
-                    byte[] vbytes = new byte[stride * vertexCount];
+                    // GetData fills from the start of the mesh buffer, so the bytes are read up to
+                    // the end of this part and the scan starts at the part's first vertex.
+                    int start = meshPart.StreamOffset + meshPart.BaseVertex * stride;
+                    byte[] vbytes = new byte[start + stride * vertexCount];
                     mesh.VertexBuffer.GetData(vbytes);
 
                     int verticesLength = vbytes.Length;
-                    for (int i = 0; i < verticesLength; i += stride)
+                    for (int i = start; i < verticesLength; i += stride)
                     {
                         float valueX = BitConverter.ToSingle(vbytes, i);
                         float valueY = BitConverter.ToSingle(vbytes, i + 4);

@@ -133,11 +133,11 @@ namespace Burst.Graphics
         #region Methods
         /// <summary>
         /// Queued one-shot points are emitted first, even while the emitter is disabled. The queue
-        /// is then cleared so each point fires once.
+        /// is then cleared so each point fires once; without a particle system the points wait.
         /// </summary>
         public void Update(float dt)
         {
-            if(mEmitPositions.Count > 0)
+            if(mEmitPositions.Count > 0 && mParticleSystem != null)
             {
                 foreach(Vector3 emitPosition in mEmitPositions)
                     EmitParticles(emitPosition);
@@ -321,9 +321,11 @@ namespace Burst.Graphics
 
                 Vector3 velocity;
                 // This one is normalized, so every particle leaves in the ring plane with speed
-                // exactly equal to the drawn radius.
+                // exactly equal to the drawn radius. A jitter parallel to the normal gives no
+                // direction, and that particle gets no ring speed.
                 Vector3.Cross(ref mNormal, ref normal, out velocity);
-                velocity.Normalize();
+                if(velocity != Vector3.Zero)
+                    velocity.Normalize();
 
                 float radius = GetRadius();
                 velocity.X = velocity.X * radius;

@@ -40,23 +40,22 @@ namespace Burst.Graphics
         }
 
         /// <summary>
-        /// Equality compares hash codes that are ORed together, so different particles can compare
-        /// equal.
+        /// Equality compares every field; equal hash codes alone do not make particles equal.
         /// </summary>
         public static bool operator != (TPointParticleBase left, TPointParticleBase right)
         {
-            return (left.GetHashCode() != right.GetHashCode());
+            return !(left == right);
         }
 
         public static bool operator == (TPointParticleBase left, TPointParticleBase right)
         {
-            return (left.GetHashCode() == right.GetHashCode());
+            return (left.mPosition.Equals(right.mPosition) && left.mColor.Equals(right.mColor) && left.mSize.Equals(right.mSize) && left.mData.Equals(right.mData));
         }
 
         public override bool Equals(object obj)
         {
-            // Throws if obj is null or not a TPointParticleBase, because of the unboxing cast.
-            return (this == (TPointParticleBase)obj);
+            // Null or an object of another type is not equal.
+            return (obj is TPointParticleBase && this == (TPointParticleBase)obj);
         }
 
         public override int GetHashCode()

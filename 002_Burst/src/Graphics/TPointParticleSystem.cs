@@ -183,6 +183,11 @@ namespace Burst.Graphics
                 mGraphicsDevice.RenderState.AlphaBlendOperation = alphaBlendOp;
             }
 
+            if (mGraphicsDevice.RenderState.SourceBlend != srcBlend)
+            {
+                mGraphicsDevice.RenderState.SourceBlend = srcBlend;
+            }
+
             if (mGraphicsDevice.RenderState.DestinationBlend != destBlend)
             {
                 mGraphicsDevice.RenderState.DestinationBlend = destBlend;

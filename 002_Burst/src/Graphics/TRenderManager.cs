@@ -245,7 +245,7 @@ namespace Burst.Graphics
                 {
                     TMeshEntity meshEntity = entity as TMeshEntity;
 
-                    mLightDepthEffect.Parameters[ "World" ].SetValue( meshEntity.ParentNode.WorldTransform );
+                    mLightDepthEffect.Parameters[ "World" ].SetValue( meshEntity.LocalTransform * meshEntity.ParentNode.WorldTransform );
                     mLightDepthEffect.CommitChanges();
                     TMaterial.Draw( mDevice, meshEntity.Model, mLightDepthEffect );
                 }
@@ -320,7 +320,9 @@ namespace Burst.Graphics
                 lightPosition.Y += sSunDirection.Y;
                 lightPosition.Z += sSunDirection.Z;
 
-                mLightView  = Matrix.CreateLookAt( lightPosition, lightPosition, Vector3.Up );
+                // lightPosition is now one step along the sun direction from the back panel, so the
+                // light looks from the panel towards it.
+                mLightView  = Matrix.CreateLookAt( lightPosition - sSunDirection, lightPosition, Vector3.Up );
                 // The depth range runs from -Z to Z, twice the box depth, so casters in front of
                 // the box are still captured.
                 mLightProjection = Matrix.CreateOrthographic(boxSize.X, boxSize.Y, -boxSize.Z, boxSize.Z);

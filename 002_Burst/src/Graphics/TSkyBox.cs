@@ -43,10 +43,8 @@ namespace Burst.Graphics
             // same distance away however the camera moves.
             Matrix worldMatrix = Matrix.CreateScale(mDistance) * Matrix.CreateTranslation(mGame.ActiveCamera.Position);
             mEffect.Parameters["World"].SetValue(worldMatrix);
-            // The view and projection arguments are ignored; the active camera's matrices are
-            // always used.
-            mEffect.Parameters["View"].SetValue(mGame.ActiveCamera.View);
-            mEffect.Parameters["Projection"].SetValue(mGame.ActiveCamera.Projection);
+            mEffect.Parameters["View"].SetValue(view);
+            mEffect.Parameters["Projection"].SetValue(projection);
             mEffect.Parameters["surfaceTexture"].SetValue(mCubeTexture);
             mEffect.Parameters["EyePosition"].SetValue(mGame.ActiveCamera.Position);
 
