@@ -350,7 +350,8 @@ namespace Burst.Graphics
             { 
                 mAlignMode = value;
                 // A fresh clone is loaded for the new mode, and Texture, IsTrailMode and
-                // TrailLength are re-set on it.
+                // TrailLength are re-set on it. The previous clone is released.
+                mEffect.Dispose();
                 mEffect = mContentManager.Load<Effect>(sEffectFiles[(Int32)mAlignMode]).Clone(mGraphicsDevice);
                 mEffect.Parameters["Texture"].SetValue(mTexture);
                 mEffect.Parameters["IsTrailMode"].SetValue(mIsTrailMode);

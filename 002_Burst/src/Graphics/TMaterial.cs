@@ -384,7 +384,8 @@ namespace Burst.Graphics
             {
                 // The assigned effect is cloned, so later changes to the caller's effect do not
                 // reach this material. The cached values and shadow handles are then re-bound to
-                // the clone.
+                // the clone. The previous clone is released.
+                mEffectInstance.Dispose();
                 mEffectInstance = value.Clone(mGraphicsDevice);
                 BindAllParameters();
                 mIsShadowEnabledParameter = mEffectInstance.Parameters["isShadowEnabled"];

@@ -512,6 +512,7 @@ namespace Burst.Graphics
         public void ResizeSceneTarget( int width, int height )
         {
             SurfaceFormat surface = mDevice.PresentationParameters.BackBufferFormat;
+            mSceneTarget.Dispose();
             mSceneTarget  = new RenderTarget2D( mDevice, width, height, 1, surface );
         }
 

@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public class Effect
+    public class Effect : IDisposable
     {
         internal Effect() { CurrentTechnique = new EffectTechnique(); }
 
@@ -16,6 +16,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public void Begin(SaveStateMode saveStateMode) { }
         public void End() { }
         public void CommitChanges() { }
+        public void Dispose() { }
 
         public Effect Clone(GraphicsDevice device)
         {

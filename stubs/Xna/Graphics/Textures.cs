@@ -19,7 +19,7 @@ namespace Microsoft.Xna.Framework.Graphics
         internal TextureCube(string name) : base(name) { }
     }
 
-    public class RenderTarget2D
+    public class RenderTarget2D : System.IDisposable
     {
         private readonly Texture2D texture;
 
@@ -34,6 +34,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public int Width { get; }
         public int Height { get; }
         public Texture2D GetTexture() { return texture; }
+        public void Dispose() { }
     }
 
     public class DepthStencilBuffer
