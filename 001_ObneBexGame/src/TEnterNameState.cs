@@ -145,6 +145,9 @@ namespace ObneBex.Game
         {
             base.Update(dt);
 
+            // Confirm counts only once the keyboard is up, so the Z that skips the growth does
+            // not also save an empty name.
+            bool isEnteringName = mState == TState.EnterName;
             if (mState == TState.BlendBackground)
             {
                 BlendBackgruond(dt);
@@ -159,7 +162,7 @@ namespace ObneBex.Game
                 mCurrentName.Remove(mCurrentName.Length - 1, 1);
             }
 
-            if (!mIsGameExiting && HasConfirmSignal())
+            if (!mIsGameExiting && isEnteringName && HasConfirmSignal())
             {
                 mHasConfirmed = true;
             }

@@ -333,7 +333,7 @@ namespace ObneBex.Game
 
         /// <summary>
         /// The left wall counts as blocked, as does an occupied cell in the pivot's row to the
-        /// left.
+        /// left. As in the moves, a row above the grid holds nothing.
         /// </summary>
         private bool HasLeftBonud(int gemIndex)
         {
@@ -342,7 +342,8 @@ namespace ObneBex.Game
                 return true;
             }
 
-            return mGrid.Columns[mGems[gemIndex].mPoint.X - 1].GetGem(mGems[gemIndex].mPoint.Y).GemType != TGemType.None;
+            return mGems[gemIndex].mPoint.Y < mGrid.RowCount
+                && mGrid.Columns[mGems[gemIndex].mPoint.X - 1].GetGem(mGems[gemIndex].mPoint.Y).GemType != TGemType.None;
         }
 
         private bool HasRightBound(int gemIndex)
@@ -352,7 +353,8 @@ namespace ObneBex.Game
                 return true;
             }
 
-            return mGrid.Columns[mGems[gemIndex].mPoint.X + 1].GetGem(mGems[gemIndex].mPoint.Y).GemType != TGemType.None;
+            return mGems[gemIndex].mPoint.Y < mGrid.RowCount
+                && mGrid.Columns[mGems[gemIndex].mPoint.X + 1].GetGem(mGems[gemIndex].mPoint.Y).GemType != TGemType.None;
         }
 
         private bool HasLowBound(int gemIndex)

@@ -227,9 +227,9 @@ namespace ObneBex.Game
             // spell that slides into slot i.
             for (int i = 0; i < mSpellPositions.Count; )
             {
-                // A spell counts as arrived within 9 pixels of its target (9 squared is 81). At
-                // 500 pixels per second, a long frame could step over that radius.
-                if ((mSpellPositions[i] - mSpellTargetPositions[i]).LengthSquared() < 81.0f)
+                // A spell counts as arrived within 9 pixels of its target (9 squared is 81), or
+                // within this frame's step, so a long frame cannot step over that radius.
+                if ((mSpellPositions[i] - mSpellTargetPositions[i]).LengthSquared() < Math.Max(81.0f, v * v))
                 {
                     // Seal other player's grid or de-seal current grid
                     if (mSpellTargetPlayers[i] != this)
@@ -379,8 +379,13 @@ namespace ObneBex.Game
         // Called by both of seal and de-seal
         public void CastSpell()
         {
-            // Cost one level
-            if (mManaLevel > 0) mMana -= sManaToLevelUp[mManaLevel];
+            // Cost one level and the partial mana, as SealTarget and DeSeal do
+            if (mManaLevel < 1) return;
+            mManaLevel--;
+
+            mMana = 0.0f;
+            mManaRatio = 0.0f;
+            mManaTargetRatio = 0.0f;
         }
 
         public void SealTarget()

@@ -163,6 +163,7 @@ namespace ObneBex.Game
             mSpriteBatch.Begin();
             Rectangle rect = new Rectangle(0, 0, mViewport.Width, mViewport.Height);
             mSpriteBatch.Draw(mBackgroundTexture, rect, Color.White);
+            DrawMenuBackgroundFrame();
             mSpriteBatch.Draw(mInterfaceTexture, mHighScoreLeftTop, TRect.sRects[56], Color.White);
 
 

@@ -36,7 +36,7 @@ namespace ObneBex.Game
         /// </summary>
         int mComIndex = 1;
 
-        public TVersusSetupState(int versusIndex)
+        public TVersusSetupState(int versusIndex) : this()
         {
             mVersusIndex = versusIndex;
         }

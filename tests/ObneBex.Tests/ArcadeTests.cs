@@ -112,7 +112,7 @@ namespace ObneBex.Tests
                 driver.Press("Z");
                 driver.Press("Z");
                 TEnterNameState enterName = Next<TEnterNameState>(driver, stage);
-                driver.Frames(100);
+                driver.Press("Z"); // skips the panel's growth and confirms nothing yet
                 // Q is focused: Right to W, type W E E, delete one, confirm with Z.
                 foreach (string key in new[] { "Right", "Enter", "Right", "Enter", "Enter", "Back", "Z" })
                     driver.Press(key);

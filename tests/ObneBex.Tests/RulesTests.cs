@@ -149,6 +149,12 @@ namespace ObneBex.Tests
                 Assert.Equal(0f, target.Mana);
                 Assert.Equal(2, caster.ManaLevel);
                 HoldUntil(driver, () => target.Grid.SealedLevel == -1 && At(target.Grid, 2, 0) != N, "Down");
+
+                // Casting from the top level costs that level and the full bar.
+                caster.AddMana(2800f / 40, 2);
+                caster.CastSpell();
+                Assert.Equal(2, caster.ManaLevel);
+                Assert.Equal(0f, caster.Mana);
             }
         }
 

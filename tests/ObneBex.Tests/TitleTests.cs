@@ -44,6 +44,7 @@ namespace ObneBex.Tests
                 driver.Press("Enter");
                 driver.WaitFor<TShowResultState>();
                 Assert.Equal(Enumerable.Range(0, 10).Select(i => "N" + i), driver.DrawnTexts());
+                Assert.Contains(driver.Game.GraphicsDevice.Draws, d => d.Source.Equals(TRect.sRects[(int)TRect.TRectType.FrameCenter]));
 
                 // Each press lands one more row; after the last row a press goes back.
                 for (int i = 0; i < 11 && driver.State is TShowResultState; i++)

@@ -52,6 +52,18 @@ namespace ObneBex.Tests
         }
 
         [Fact]
+        public void SetupBuiltWithAPlayerCountOpensWithFourEmptySlots()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.WaitFor<TTittleState>();
+                driver.Game.GameStateManager.SetActiveGameState(new TVersusSetupState(2));
+                driver.WaitFor<TVersusSetupState>();
+                Assert.Equal(4, driver.DrawnTexts().Count(t => t == "None"));
+            }
+        }
+
+        [Fact]
         public void BattleEndsWithWinAndLoseThenPlayAgainAndReturnToSetup()
         {
             using (GameDriver driver = new GameDriver())
