@@ -62,6 +62,10 @@ namespace Burst.Audio
         {
             public Cue mCue;
             public AudioEmitter mEmitter;    
+            /// <summary>
+            /// The manager's own emitter for the Vector3 overload, never one a caller passed in.
+            /// </summary>
+            public AudioEmitter mOwnEmitter;
         }
 
         /// <summary>
@@ -98,7 +102,7 @@ namespace Burst.Audio
                 {
                     //Remove the cue from the list
                     mActive3DCues[i].mCue.Dispose();
-                    // The pooled entry keeps its emitter, and the Vector3 overload of PlayCue3D
+                    // The pooled entry keeps its own emitter, and the Vector3 overload of PlayCue3D
                     // reuses it instead of allocating a new one.
                     m3DCuePool.Push(mActive3DCues[i]);
                     mActive3DCues.RemoveAt(i);
@@ -169,13 +173,13 @@ namespace Burst.Audio
         {
             TCue3D pCue = CreateCue3D();
             pCue.mCue = mSoundBank.GetCue(sound.ToString());
-            // A recycled entry may hold an emitter that a caller passed to the other overload.
-            // That emitter is then overwritten here, so it must not be shared with live game
-            // objects.
-            if (pCue.mEmitter == null)
+            // A recycled entry may hold an emitter that a caller passed to the other overload, so
+            // the entry's own emitter is used and that one is left untouched.
+            if (pCue.mOwnEmitter == null)
             {
-                pCue.mEmitter = new AudioEmitter();
+                pCue.mOwnEmitter = new AudioEmitter();
             }
+            pCue.mEmitter = pCue.mOwnEmitter;
 
             pCue.mEmitter.Position = position;
             pCue.mEmitter.Velocity = Vector3.Zero;
@@ -220,6 +224,7 @@ namespace Burst.Audio
             if (mBackgroundMusic != null && !mBackgroundMusic.IsDisposed)
             {
                 mBackgroundMusic.Stop(AudioStopOptions.Immediate);
+                mBackgroundMusic.Dispose();
 
                 //We're done with the sound, set null just to make sure
                 mBackgroundMusic = null;

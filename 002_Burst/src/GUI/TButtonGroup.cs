@@ -87,9 +87,10 @@ namespace Burst.GUI
 
         public void RemoveAllButtons()
         {
-            // Clears the focused button but leaves mCurrentFocusIndex as it was.
+            // Clears the focused button and its index, so no old index outlives the buttons.
             this.LostFocus();
             mButtons.Clear();
+            mCurrentFocusIndex = 0;
         }
 
         /// <summary>

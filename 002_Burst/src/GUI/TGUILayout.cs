@@ -215,10 +215,12 @@ namespace Burst.GUI
         {
             if (mButtonGroups.Count > 0)
             {
-                // An index past the end is clamped to the last group, which is focused even if its
-                // CanFocus is false.
+                // An index past the end is clamped to the last group; if that group cannot take
+                // focus, the focus stays where it is.
                 if (mButtonGroups.Count <= index)
                 {
+                    if (mButtonGroups[mButtonGroups.Count - 1].CanFocus == false)
+                        return;
                     mCurrentGroupIndex = mButtonGroups.Count - 1;
                     mFocusButtonGroup = mButtonGroups[mButtonGroups.Count - 1];
                     mFocusButtonGroup.Focus();

@@ -35,8 +35,8 @@ namespace Burst.GUI
         
         /// <summary>
         /// These flags are public and only describe the current frame; ProcessInput clears them
-        /// first, so they stay false on frames where input is disabled and keep whatever the last
-        /// processed frame set.
+        /// first, and Update clears them on frames where input is disabled, so they stay false
+        /// there.
         /// </summary>
         public bool mHasUpAction;
         public bool mHasDownAction;
@@ -68,6 +68,10 @@ namespace Burst.GUI
             {
                 ProcessInput(dt);
             }
+            else
+            {
+                ResetActions();
+            }
         }
 
         /// <summary>
@@ -77,9 +81,10 @@ namespace Burst.GUI
         public void Draw(float dt)
         {
             // starts the sprite batch
-            mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);
             // Wrap addressing on sampler 0 lets tiled skins such as the background repeat instead
-            // of clamping at the edge.
+            // of clamping at the edge. Immediate mode applies the batch's states at Begin, so this
+            // setting is not overridden when the sprites are drawn.
             mBaseGame.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
             mBaseGame.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
 
@@ -311,10 +316,9 @@ namespace Burst.GUI
         public Vector2 DrawStringCenter(string s, Vector2 center)
         {            
             Vector2 stringSize = mSpriteFont.MeasureString(s);
-            // The x position is center.X minus the full string width, so the text ends at center
-            // instead of being centered on it. The method must be called between Begin and End of
-            // the shared batch.
-            mSpriteBatch.DrawString(mSpriteFont,s, new Vector2(center.X-stringSize.X,center.Y), Color.White);            
+            // The x position is center.X minus half the string width, so the text is centered on
+            // it. The method must be called between Begin and End of the shared batch.
+            mSpriteBatch.DrawString(mSpriteFont,s, new Vector2(center.X-stringSize.X/2,center.Y), Color.White);            
             return stringSize;
         }
         public TGUILayout GUILayout

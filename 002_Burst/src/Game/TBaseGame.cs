@@ -457,8 +457,8 @@ namespace Burst.Game
 
         /// <summary>
         /// Order: scene for each camera, debug text, post effects, interface for each camera, then
-        /// the state's PostDraw. Any exception thrown in these steps is caught and dropped, and
-        /// base.Draw still runs.
+        /// the state's PostDraw. Any exception thrown in these steps is caught and written to the
+        /// error output, and base.Draw still runs.
         /// </summary>
         protected override void Draw(GameTime gameTime)
         {
@@ -515,7 +515,7 @@ namespace Burst.Game
             }
             catch (Exception e)
             {
-                e.ToString();
+                Console.Error.WriteLine(e);
             }
 
             base.Draw(gameTime);
@@ -645,10 +645,10 @@ namespace Burst.Game
                 Viewport viewport = new Viewport();
                 viewport.Width = mDevice.PresentationParameters.BackBufferWidth;
                 viewport.Height = mDevice.PresentationParameters.BackBufferHeight;
-                // The camera keeps its near and far distances in the viewport depth range, so
-                // these copy the values already set on the camera.
-                viewport.MinDepth = mSceneManager.Camera.NearPlaneDist;
-                viewport.MaxDepth = mSceneManager.Camera.FarPlaneDist;
+                // The viewport depth range is 0 to 1; the camera's near and far distances stay in
+                // its projection.
+                viewport.MinDepth = 0;
+                viewport.MaxDepth = 1;
                 mSceneManager.Camera.Viewport = viewport;
 
             }
@@ -663,17 +663,17 @@ namespace Burst.Game
         }
 
         /// <summary>
-        /// Both cameras share one projection. The aspect 2.6666667 equals 1280/480 and does not use
-        /// the real half-screen size (1280/360 gives about 3.56). Camera 1 draws to the top half,
-        /// camera 2 to the bottom half.
+        /// Both cameras share one projection, whose aspect is that of the half screen (1280/360
+        /// gives about 3.56). Camera 1 draws to the top half, camera 2 to the bottom half.
         /// </summary>
         public void SetupSplitCamera()
         {
             float fov = MathHelper.ToRadians(45f);
             float nearC = 0.5F;
             float farC = 5000.0f;
-            mSceneManager.Camera.SetFOV(fov, 2.6666667F, nearC, farC);
-            mSceneManager.Camera2.SetFOV(fov, 2.6666667F, nearC, farC);
+            float aspect = (float)mDevice.PresentationParameters.BackBufferWidth / (mDevice.PresentationParameters.BackBufferHeight / 2);
+            mSceneManager.Camera.SetFOV(fov, aspect, nearC, farC);
+            mSceneManager.Camera2.SetFOV(fov, aspect, nearC, farC);
 
             // Create a split screen render targets.
             int width = mDevice.PresentationParameters.BackBufferWidth;
@@ -684,8 +684,8 @@ namespace Burst.Game
             Viewport viewport = new Viewport();
             viewport.Width = width;
             viewport.Height = height;
-            viewport.MinDepth = mSceneManager.Camera.NearPlaneDist;
-            viewport.MaxDepth = mSceneManager.Camera.FarPlaneDist;
+            viewport.MinDepth = 0;
+            viewport.MaxDepth = 1;
             mSceneManager.Camera.Viewport = viewport;
 
             // The same viewport struct is copied for camera 2 and moved down by one half height.

@@ -256,11 +256,12 @@ namespace Burst.Physics
                 {
                     mInactiveTurnCount = 0;
                 }
-
-                // Offsets gathered last step are discarded so this step's collisions start fresh.
-                mHasFirstCollisionOffset = false;
-                mCollisionOffset = Vector3.Zero;
             }
+
+            // Offsets gathered last step are discarded, for sleeping bodies too, so this step's
+            // collisions start fresh and ResolveCollisionResult does not add an old offset again.
+            mHasFirstCollisionOffset = false;
+            mCollisionOffset = Vector3.Zero;
         }
 
         /// <summary>

@@ -165,7 +165,10 @@ namespace Burst.Physics
                 if (penetrationDepth.X < 0 && penetrationDepth.Y < 0 && penetrationDepth.Z < 0)//freeze
                 {
                     Vector3 normal = difference;
-                    normal.Normalize();
+                    // Coinciding centres give no direction to push along, and normalizing a zero
+                    // vector would give NaN.
+                    if (normal != Vector3.Zero)
+                        normal.Normalize();
                     penetrationDepth.X = Math.Abs(penetrationDepth.X);
                     penetrationDepth.Y = Math.Abs(penetrationDepth.Y);
                     penetrationDepth.Z = Math.Abs(penetrationDepth.Z);
@@ -210,7 +213,7 @@ namespace Burst.Physics
                         if (penetrationDepth.X < TPhysicsWorld.sEclipse && penetrationDepth.Y < TPhysicsWorld.sEclipse && penetrationDepth.Z < TPhysicsWorld.sEclipse)
                         {
                             if (penetrationDepth.X >= 0 && penetrationDepth.X < TPhysicsWorld.sEclipse &&
-                                difference.X * velocity.X >= 0)
+                                difference.X * velocity.X > 0)
                             {
                                 penetrationDepth.X = enterTime;
                             }
@@ -280,7 +283,10 @@ namespace Burst.Physics
                 if (penetrationDepth.X < 0 && penetrationDepth.Y < 0 && penetrationDepth.Z < 0)//freeze
                 {
                     Vector3 normal = difference;
-                    normal.Normalize();
+                    // Coinciding centres give no direction to push along, and normalizing a zero
+                    // vector would give NaN.
+                    if (normal != Vector3.Zero)
+                        normal.Normalize();
                     penetrationDepth.X = Math.Abs(penetrationDepth.X);
                     penetrationDepth.Y = Math.Abs(penetrationDepth.Y);
                     penetrationDepth.Z = Math.Abs(penetrationDepth.Z);

@@ -49,17 +49,19 @@ namespace Burst.Scene
         }
 
         /// <summary>
-        /// Near and far distances are kept in the viewport's MinDepth and MaxDepth rather than in
-        /// their own fields.
+        /// Near and far distances of the projection set by SetFOV; the viewport keeps its own
+        /// depth range of 0 to 1.
         /// </summary>
+        private float mNearPlaneDist;
         public float NearPlaneDist
         {
-            get { return mViewport.MinDepth; }
+            get { return mNearPlaneDist; }
         }
 
+        private float mFarPlaneDist;
         public float FarPlaneDist
         {
-            get { return mViewport.MaxDepth; }
+            get { return mFarPlaneDist; }
         }
 
         private Viewport mViewport = new Viewport();
@@ -101,8 +103,7 @@ namespace Burst.Scene
 
         public TCamera()
         {
-            // Sets depth to 0.5 and 5000, but the lines below reset the viewport depth to 0 and 1,
-            // so the near and far getters report 0 and 1 until SetFOV is called again.
+            // Sets the near and far distances to 0.5 and 5000; the viewport depth is 0 to 1.
             SetFOV(MathHelper.ToRadians(45.0f), 4.0f / 3.0f, 0.5f, 5000.0f);
 
             mViewport.Width = 800;
@@ -127,8 +128,8 @@ namespace Burst.Scene
         #region Methods
 
         /// <summary>
-        /// Replaces the projection immediately but leaves View and the frustum alone until the next
-        /// matrix update.
+        /// Replaces the projection immediately and marks the matrices stale, so the frustum is
+        /// rebuilt with it at the next Update.
         /// </summary>
         public void SetFOV(float fov, float aspectRatio, float nearPlaneDist, float farPlaneDist)
         {
@@ -138,19 +139,21 @@ namespace Burst.Scene
                 farPlaneDist,
                 out mProjection);
             mFieldOfView = fov;
-            mViewport.MinDepth = nearPlaneDist;
-            mViewport.MaxDepth = farPlaneDist;
+            mNearPlaneDist = nearPlaneDist;
+            mFarPlaneDist = farPlaneDist;
+            CommitChange();
         }
 
         /// <summary>
-        /// Changes only the projection; the field of view and the near and far values are left as
-        /// they were.
+        /// Changes only the projection, and the frustum at the next Update; the field of view and
+        /// the near and far values are left as they were.
         /// </summary>
         public void SetFOVOffCenter(float left, float right, float bottom, float top,
             float nearPlaneDist, float farPlaneDist)
         {
             Matrix.CreatePerspectiveOffCenter(left, right, bottom, top,
                 nearPlaneDist, farPlaneDist, out mProjection);
+            CommitChange();
         }
 
         /// <summary>

@@ -117,7 +117,7 @@ namespace Burst.Scene
 
         protected void CalculatePositions()
         {
-            if (mChaseNode != null)
+            if (mChaseNode != null && mIsChaseNode)
             {
                 if (mIsAlwaysLookAtBack)
                 {
@@ -134,8 +134,8 @@ namespace Burst.Scene
             }
             else
             {
-                // With no node, the target is the current position, so the spring has zero
-                // displacement and only the damping acts.
+                // With no node, or with chasing turned off, the target is the current position, so
+                // the spring has zero displacement and only the damping acts.
                 mOriginalPosition = mPosition;
             }
 

@@ -78,14 +78,15 @@ namespace Burst.Scene
         #endregion
 
         /// <summary>
-        /// Without a pending parent update or a forced child update this returns at once. Clean
-        /// subtrees therefore cost nothing.
+        /// Without a pending parent update, a forced child update, children still to push into or
+        /// children that asked for an update this returns at once. Clean subtrees therefore cost
+        /// nothing.
         /// </summary>
         public void Update(Boolean parentChanged, Boolean needUpdateChild)
         {
             // needUpdateFromParent 부모의 next tick에 강제로 업데이트를 true로 만들어주지 않는 한
             // 부모가 세팅되고 첫 번째 tick에만 작동한다.
-            if (!mNeedUpdateFromParent && !needUpdateChild)
+            if (!mNeedUpdateFromParent && !needUpdateChild && !mNeedUpdateAllChildren && mChildrenToUpdate.Count == 0)
                 return;
 
             // 부모가 있을 시 기에는 부모의 derived transform을 갱신해준다.
@@ -140,7 +141,8 @@ namespace Burst.Scene
                 {
                     if (mUseRotationMatrix)
                     {
-                        mDerivedRotation = mParent.Rotation * mRotation;
+                        // Row vectors: the local rotation applies first, then the parent's world one.
+                        mDerivedRotation = mRotation * mParent.DerivedRotation;
                     }
                     else
                     {
@@ -308,6 +310,19 @@ namespace Burst.Scene
             }
         }
 
+        public Matrix DerivedRotation
+        {
+            get
+            {
+                if (mNeedUpdateFromParent)
+                {
+                    UpdateFromParent();
+                }
+
+                return mDerivedRotation;
+            }
+        }
+
         public Vector3 DerivedScale
         {
             get
@@ -334,13 +349,13 @@ namespace Burst.Scene
 
                     if (mUseRotationMatrix)
                     {
-                        // XNA multiplies row vectors, so a vertex is rotated first and then
-                        // scaled.
-                        mCachedTransform = mDerivedRotation * Matrix.CreateScale(mDerivedScale);
+                        // XNA multiplies row vectors, so a vertex is scaled along its local axes
+                        // first and then rotated.
+                        mCachedTransform = Matrix.CreateScale(mDerivedScale) * mDerivedRotation;
                     }
                     else
                     {
-                        mCachedTransform = Matrix.CreateFromQuaternion(mDerivedOrientation) * Matrix.CreateScale(mDerivedScale);
+                        mCachedTransform = Matrix.CreateScale(mDerivedScale) * Matrix.CreateFromQuaternion(mDerivedOrientation);
                     }
                     // Setting Translation overwrites only the fourth row, which places the derived
                     // position after rotation and scale.

@@ -65,6 +65,10 @@ namespace Burst.Scene
 
         public virtual void UpdateBoundingSphere()
         {
+            // The scale from SetScale is taken off before merging and put back after, so the
+            // entities merge unscaled; a zero scale left nothing to take off.
+            if (mRadiusScale != 0)
+                mBoundingSphere.Radius /= mRadiusScale;
             foreach (TEntity entity in mEntities)
             {
                 // The existing sphere and box are merged into rather than reset, so they keep any
@@ -76,6 +80,7 @@ namespace Burst.Scene
             // The unscaled radius is kept so SetScale can derive the scaled one without
             // compounding.
             mOriginalRadius = mBoundingSphere.Radius;
+            mBoundingSphere.Radius *= mRadiusScale;
         }
 
         public void UpdateBoundingSpherePosition()
@@ -95,7 +100,8 @@ namespace Burst.Scene
 
             // Uses the length of the scale vector, e.g. uniform scale 2 gives a factor of about
             // 3.46 rather than 2.
-            mBoundingSphere.Radius = mOriginalRadius * (float) Math.Sqrt(scale.X * scale.X + scale.Y * scale.Y + scale.Z * scale.Z);
+            mRadiusScale = (float) Math.Sqrt(scale.X * scale.X + scale.Y * scale.Y + scale.Z * scale.Z);
+            mBoundingSphere.Radius = mOriginalRadius * mRadiusScale;
         }
 
         public void SetScale(float scale)
@@ -104,7 +110,8 @@ namespace Burst.Scene
             RequireUpdate();
 
             // Uniform scale multiplies the radius directly, e.g. radius 5 at scale 2 becomes 10.
-            mBoundingSphere.Radius = mOriginalRadius * scale;
+            mRadiusScale = scale;
+            mBoundingSphere.Radius = mOriginalRadius * mRadiusScale;
         }
 
         protected override void UpdateTransform()
@@ -144,5 +151,10 @@ namespace Burst.Scene
         private List<TEntity> mEntities = new List<TEntity>();
 
         private float mOriginalRadius = 1;
+
+        /// <summary>
+        /// Factor the last SetScale applied to the radius.
+        /// </summary>
+        private float mRadiusScale = 1;
     }
 }
