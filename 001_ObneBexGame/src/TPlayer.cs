@@ -379,7 +379,8 @@ namespace ObneBex.Game
         // Called by both of seal and de-seal
         public void CastSpell()
         {
-            // Cost one level and the partial mana, as SealTarget and DeSeal do
+            // Casting costs a full level and clears any partial mana, so the bar restarts from
+            // empty.
             if (mManaLevel < 1) return;
             mManaLevel--;
 
@@ -390,14 +391,8 @@ namespace ObneBex.Game
 
         public void SealTarget()
         {
-            // Casting costs a full level and clears any partial mana, so the bar restarts from
-            // empty.
             if (mManaLevel < 1 || mTargetPlayer == null) return;
-            mManaLevel--;
-
-            mMana = 0.0f;
-            mManaRatio = 0.0f;
-            mManaTargetRatio = 0.0f;
+            CastSpell();
 
             AddSpell(mTargetPlayer);
         }
@@ -420,11 +415,7 @@ namespace ObneBex.Game
             // Needs at least one level. A sealed level of 0 still passes this check. Like sealing,
             // it costs the level and any partial mana: a full bar kept would win the level back.
             if (mManaLevel < 1 || mGrid.SealedLevel < 0) return;
-            mManaLevel--;
-
-            mMana = 0.0f;
-            mManaRatio = 0.0f;
-            mManaTargetRatio = 0.0f;
+            CastSpell();
 
             AddSpell(this);
         }
