@@ -217,7 +217,7 @@ namespace Burst.Physics
 
             if (mIsActive == false)
             {
-                if (mVelocity.LengthSquared() > TPhysicsWorld.sEclipse)
+                if (mVelocity.LengthSquared() > TPhysicsWorld.sEpsilon)
                 {
                     mIsActive = true;
                 }
@@ -243,7 +243,7 @@ namespace Burst.Physics
 
                 // Sleep needs sInactiveTurnCount steps in a row below the threshold; any faster
                 // step resets the count.
-                if (mVelocity.LengthSquared() < TPhysicsWorld.sEclipse)
+                if (mVelocity.LengthSquared() < TPhysicsWorld.sEpsilon)
                 {
                     mInactiveTurnCount++;
                     if (mInactiveTurnCount >= sInactiveTurnCount)
@@ -277,11 +277,11 @@ namespace Burst.Physics
             mPosition.Z += mVelocity.Z * dt * mCollisionTime.Z;
 
             // IMPORTANT: clear small velocities to clear unecessary position offsets due to small numerical errors
-            if (mCollisionTime.X < TPhysicsWorld.sEclipse)
+            if (mCollisionTime.X < TPhysicsWorld.sEpsilon)
                 mVelocity.X = 0;
-            if (mCollisionTime.Y < TPhysicsWorld.sEclipse)
+            if (mCollisionTime.Y < TPhysicsWorld.sEpsilon)
                 mVelocity.Y = 0;
-            if (mCollisionTime.Z < TPhysicsWorld.sEclipse)
+            if (mCollisionTime.Z < TPhysicsWorld.sEpsilon)
                 mVelocity.Z = 0;
 
             if (mCollisionOffset.LengthSquared() > 0)

@@ -8,7 +8,7 @@ namespace Burst.Physics
     /// </summary>
     public class TPhysicsWorld
     {
-        public static float sEclipse = 0.0001f;
+        public static float sEpsilon = 0.0001f;
         public static Vector3 sGravity = new Vector3(0, -9.8f, 0);
     }
 }

@@ -151,13 +151,13 @@ namespace Burst.Physics
                 penetrationDepth.X = Math.Abs(difference.X) - (mWorldExtent.X + shape.mWorldExtent.X);
                 penetrationDepth.Y = Math.Abs(difference.Y) - (mWorldExtent.Y + shape.mWorldExtent.Y);
                 penetrationDepth.Z = Math.Abs(difference.Z) - (mWorldExtent.Z + shape.mWorldExtent.Z);
-                // A gap whose square is under sEclipse counts as touching, so boxes that only
+                // A gap whose square is under sEpsilon counts as touching, so boxes that only
                 // touch are not taken as overlapping.
-                if (penetrationDepth.X * penetrationDepth.X < TPhysicsWorld.sEclipse)//collision at x axis
+                if (penetrationDepth.X * penetrationDepth.X < TPhysicsWorld.sEpsilon)//collision at x axis
                     penetrationDepth.X = 0;
-                if (penetrationDepth.Y * penetrationDepth.Y < TPhysicsWorld.sEclipse)//collision at y axis
+                if (penetrationDepth.Y * penetrationDepth.Y < TPhysicsWorld.sEpsilon)//collision at y axis
                     penetrationDepth.Y = 0;
-                if (penetrationDepth.Z * penetrationDepth.Z < TPhysicsWorld.sEclipse)//collision at z axis
+                if (penetrationDepth.Z * penetrationDepth.Z < TPhysicsWorld.sEpsilon)//collision at z axis
                     penetrationDepth.Z = 0;
 
                 // Overlap on all three axes means the boxes are already inside each other, so the
@@ -208,11 +208,11 @@ namespace Burst.Physics
                 {
                     // Contact right at the start of the step: an axis whose gap is about zero and
                     // that moves toward the other shape gets enterTime; the other axes get 1.
-                    if (enterTime < TPhysicsWorld.sEclipse)//collision
+                    if (enterTime < TPhysicsWorld.sEpsilon)//collision
                     {
-                        if (penetrationDepth.X < TPhysicsWorld.sEclipse && penetrationDepth.Y < TPhysicsWorld.sEclipse && penetrationDepth.Z < TPhysicsWorld.sEclipse)
+                        if (penetrationDepth.X < TPhysicsWorld.sEpsilon && penetrationDepth.Y < TPhysicsWorld.sEpsilon && penetrationDepth.Z < TPhysicsWorld.sEpsilon)
                         {
-                            if (penetrationDepth.X >= 0 && penetrationDepth.X < TPhysicsWorld.sEclipse &&
+                            if (penetrationDepth.X >= 0 && penetrationDepth.X < TPhysicsWorld.sEpsilon &&
                                 difference.X * velocity.X > 0)
                             {
                                 penetrationDepth.X = enterTime;
@@ -221,7 +221,7 @@ namespace Burst.Physics
                             {
                                 penetrationDepth.X = 1.0f;
                             }
-                            if (penetrationDepth.Y >= 0 && penetrationDepth.Y < TPhysicsWorld.sEclipse &&
+                            if (penetrationDepth.Y >= 0 && penetrationDepth.Y < TPhysicsWorld.sEpsilon &&
                                 difference.Y * velocity.Y > 0)
                             {
                                 penetrationDepth.Y = enterTime;
@@ -230,7 +230,7 @@ namespace Burst.Physics
                             {
                                 penetrationDepth.Y = 1.0f;
                             }
-                            if (penetrationDepth.Z >= 0 && penetrationDepth.Z < TPhysicsWorld.sEclipse &&
+                            if (penetrationDepth.Z >= 0 && penetrationDepth.Z < TPhysicsWorld.sEpsilon &&
                                 difference.Z * velocity.Z > 0)
                             {
                                 penetrationDepth.Z = enterTime;
@@ -262,7 +262,7 @@ namespace Burst.Physics
 
         /// <summary>
         /// Same as the static case except the push-out is not doubled, there is no snapping of
-        /// small gaps to zero, and the approach test needs a product above sEclipse.
+        /// small gaps to zero, and the approach test needs a product above sEpsilon.
         /// </summary>
         public void ProcessCollisionWithDynamicShape(TShape shape, float dt)
         {
@@ -319,12 +319,12 @@ namespace Burst.Physics
                 }
                 else
                 {
-                    if (enterTime < TPhysicsWorld.sEclipse)//collision
+                    if (enterTime < TPhysicsWorld.sEpsilon)//collision
                     {
-                        if (penetrationDepth.X < TPhysicsWorld.sEclipse && penetrationDepth.Y < TPhysicsWorld.sEclipse && penetrationDepth.Z < TPhysicsWorld.sEclipse)
+                        if (penetrationDepth.X < TPhysicsWorld.sEpsilon && penetrationDepth.Y < TPhysicsWorld.sEpsilon && penetrationDepth.Z < TPhysicsWorld.sEpsilon)
                         {
-                            if (penetrationDepth.X >= 0 && penetrationDepth.X < TPhysicsWorld.sEclipse &&
-                                difference.X * velocity.X > TPhysicsWorld.sEclipse)
+                            if (penetrationDepth.X >= 0 && penetrationDepth.X < TPhysicsWorld.sEpsilon &&
+                                difference.X * velocity.X > TPhysicsWorld.sEpsilon)
                             {
                                 penetrationDepth.X = enterTime;
                             }
@@ -332,8 +332,8 @@ namespace Burst.Physics
                             {
                                 penetrationDepth.X = 1.0f;
                             }
-                            if (penetrationDepth.Y >= 0 && penetrationDepth.Y < TPhysicsWorld.sEclipse &&
-                                difference.Y * velocity.Y > TPhysicsWorld.sEclipse)
+                            if (penetrationDepth.Y >= 0 && penetrationDepth.Y < TPhysicsWorld.sEpsilon &&
+                                difference.Y * velocity.Y > TPhysicsWorld.sEpsilon)
                             {
                                 penetrationDepth.Y = enterTime;
                             }
@@ -341,8 +341,8 @@ namespace Burst.Physics
                             {
                                 penetrationDepth.Y = 1.0f;
                             }
-                            if (penetrationDepth.Z >= 0 && penetrationDepth.Z < TPhysicsWorld.sEclipse &&
-                                difference.Z * velocity.Z > TPhysicsWorld.sEclipse)
+                            if (penetrationDepth.Z >= 0 && penetrationDepth.Z < TPhysicsWorld.sEpsilon &&
+                                difference.Z * velocity.Z > TPhysicsWorld.sEpsilon)
                             {
                                 penetrationDepth.Z = enterTime;
                             }
