@@ -113,7 +113,7 @@ namespace Burst.Graphics
                     mesh.BoundingSphere);
             }
 
-            mAABB = GetmodelBB(mModel);
+            mAABB = GetModelBB(mModel);
 
             // Lets the parent grow its own bounds after this entity's bounds change; skipped when
             // the entity is not yet attached.
@@ -307,7 +307,7 @@ namespace Burst.Graphics
         /// is the first three floats of each vertex. A model with no vertices leaves min at
         /// MaxValue and max at MinValue.
         /// </summary>
-        public static BoundingBox GetmodelBB(Model model)
+        public static BoundingBox GetModelBB(Model model)
         {
             Vector3 max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
             Vector3 min = new Vector3(
@@ -346,8 +346,7 @@ namespace Burst.Graphics
                 }
             }
 
-            BoundingBox bb = new BoundingBox(min, max);
-            return bb;
+            return new BoundingBox(min, max);
         }
         #endregion
 
