@@ -41,7 +41,7 @@ namespace Burst.GUI
         /// <summary>
         /// Initializes a new instance of the <see cref="TGUILayout"/> class.
         /// </summary>
-        /// <param name="guiManager">GUI manger.</param>
+        /// <param name="guiManager">GUI manager.</param>
         public TGUILayout(TGUIManager guiManager)
         {
             mGuiManager = guiManager;
@@ -582,7 +582,7 @@ namespace Burst.GUI
             }
         }
 
-        public TGUIManager GuiManger
+        public TGUIManager GuiManager
         {
             get{return mGuiManager;}
             set { mGuiManager = value; }

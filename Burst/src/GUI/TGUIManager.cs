@@ -336,7 +336,7 @@ namespace Burst.GUI
                 if (mGuiLayout != null)
                 {
                     mGuiLayout.IsVisible = true;
-                    mGuiLayout.GuiManger = this;
+                    mGuiLayout.GuiManager = this;
                     mGuiLayout.Focus();
                 }
             }
