@@ -525,7 +525,7 @@ namespace Burst.Game
 
         /// <summary>
         /// The game, the scene manager and the device viewport must all agree on the active camera,
-        /// because drawing code and GetScreeenPosition read it from them.
+        /// because drawing code and GetScreenPosition read it from them.
         /// </summary>
         private void SetActiveCamera(TCamera camera, int cameraID)
         {
@@ -773,7 +773,7 @@ namespace Burst.Game
         /// <param name="offset"></param>
         /// <param name="worldTransform"></param>
         /// <param name="drawPosition"></param>
-        public void GetScreeenPosition(ref Vector3 offset, ref Matrix worldTransform, out Vector3 drawPosition)
+        public void GetScreenPosition(ref Vector3 offset, ref Matrix worldTransform, out Vector3 drawPosition)
         {
             // Projects into the device's current viewport with the active camera, so the result
             // depends on which split-screen camera was made active last.
@@ -783,7 +783,7 @@ namespace Burst.Game
                 worldTransform);
         }
 
-        public Vector3 GetScreeenPosition(Vector3 offset, Matrix worldTransform)
+        public Vector3 GetScreenPosition(Vector3 offset, Matrix worldTransform)
         {
             return mDevice.Viewport.Project(offset,
                 mSceneManager.ActiveCamera.Projection,
