@@ -133,7 +133,7 @@ namespace Burst.Game
         [ContentSerializerIgnore]
         protected StorageDeviceManager mStorageDeviceManager = null;
 
-        private bool mIsRuningSlow = false;
+        private bool mIsRunningSlow = false;
 
         [ContentSerializerIgnore]
         protected TSkyBox mSkyBox = null;
@@ -346,7 +346,7 @@ namespace Burst.Game
 
         public bool IsRunningSlow
         {
-            get { return mIsRuningSlow; }
+            get { return mIsRunningSlow; }
         }
 
         #endregion
@@ -467,7 +467,7 @@ namespace Burst.Game
                 float dt = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
                 // For profiling purposes.
-                mIsRuningSlow = gameTime.IsRunningSlowly;
+                mIsRunningSlow = gameTime.IsRunningSlowly;
 
                 #region Draw Scene
                 if (mGameStateManager.ActiveGameState.IsGameStarted)
