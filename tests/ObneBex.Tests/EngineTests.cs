@@ -172,7 +172,7 @@ namespace ObneBex.Tests
             Vector3 push = Vector3.Up;
             for (int step = 0; step < 5; step++)
             {
-                sleeper.PrepareCollisionPhrase(1 / 60f);
+                sleeper.PrepareCollisionPhase(1 / 60f);
                 if (step == 2)
                     sleeper.AddCollisionOffset(ref push);
                 sleeper.ResolveCollisionResult(1 / 60f);
@@ -185,7 +185,7 @@ namespace ObneBex.Tests
             wall.AddShape(new TShape(Vector3.One));
             wall.AddShape(new TShape(new Vector3(1.5f, 0, 0), Vector3.One));
             wall.UpdateShapes();
-            body.PrepareCollisionPhrase(1 / 60f);
+            body.PrepareCollisionPhase(1 / 60f);
             body.ProcessCollisionWithStaticBodies(new List<TBody> { wall }, 1 / 60f);
             body.ResolveCollisionResult(1 / 60f);
             TPhysicsWorld.sGravity = gravity;

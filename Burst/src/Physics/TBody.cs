@@ -7,7 +7,7 @@ namespace Burst.Physics
 {
     /// <summary>
     /// Rigid body with position, velocity, damping and sleep state. Each step runs
-    /// PrepareCollisionPhrase, then collision queries that shrink mCollisionTime and gather
+    /// PrepareCollisionPhase, then collision queries that shrink mCollisionTime and gather
     /// offsets, then ResolveCollisionResult.
     /// </summary>
     public class TBody
@@ -208,7 +208,7 @@ namespace Burst.Physics
         /// squared speed passes the threshold, which only happens if something sets Velocity from
         /// outside.
         /// </summary>
-        public void PrepareCollisionPhrase(float dt)
+        public void PrepareCollisionPhase(float dt)
         {
             if (mIsStatic && mIsTransformDirty == true)
             {
