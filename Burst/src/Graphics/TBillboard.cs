@@ -27,7 +27,7 @@ namespace Burst.Graphics
         /// </summary>
         public Vector4 mNormalAndRotation;
         public float mAngularVelocity = 0;
-        public float mAngularAccerleration = 0;
+        public float mAngularAcceleration = 0;
 
         public TBillboard(
             int index,

@@ -123,11 +123,11 @@ namespace Burst.Graphics
                     continue;
 
                 // 회전이 필요없는 빌보드는 업데이트하지 않고 넘어간다(최적화)
-                if (mBillboards[i].mAngularVelocity == 0.0f && mBillboards[i].mAngularAccerleration == 0.0f)
+                if (mBillboards[i].mAngularVelocity == 0.0f && mBillboards[i].mAngularAcceleration == 0.0f)
                     continue;
 
                 // 회전
-                mBillboards[i].mAngularVelocity += mBillboards[i].mAngularAccerleration * dt;
+                mBillboards[i].mAngularVelocity += mBillboards[i].mAngularAcceleration * dt;
                 // W stores the rotation angle. Velocity is advanced before the angle, so this
                 // step's acceleration already affects this step's rotation. A billboard with zero
                 // velocity and zero acceleration is skipped above and never rotates.
