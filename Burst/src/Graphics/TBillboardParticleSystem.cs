@@ -58,7 +58,7 @@ namespace Burst.Graphics
         public TBillboardParticleSystem(GraphicsDevice graphicsDevice, ContentManager contentManager) :
             base(graphicsDevice, contentManager)
         {
-            mVertexDeclration = new VertexDeclaration(mGraphicsDevice, TBillboardParticleBase.VertexElements);
+            mVertexDeclaration = new VertexDeclaration(mGraphicsDevice, TBillboardParticleBase.VertexElements);
             // Each particle is drawn as two unindexed triangles, hence six vertices per slot.
             mBaseParticles = new TBillboardParticleBase[mMaxParticle * 6];
             mParticles = new TBillboardParticle[mMaxParticle];
@@ -73,7 +73,7 @@ namespace Burst.Graphics
         public TBillboardParticleSystem(GraphicsDevice graphicsDevice, ContentManager contentManager, int maxParticle) :
             base(graphicsDevice, contentManager, maxParticle)
         {
-            mVertexDeclration = new VertexDeclaration(mGraphicsDevice, TBillboardParticleBase.VertexElements);
+            mVertexDeclaration = new VertexDeclaration(mGraphicsDevice, TBillboardParticleBase.VertexElements);
             mBaseParticles = new TBillboardParticleBase[mMaxParticle * 6];
             mParticles = new TBillboardParticle[mMaxParticle];
             mTexture = mContentManager.Load<Texture2D>("Texture//Particle//Particle");
@@ -140,7 +140,7 @@ namespace Burst.Graphics
             if (mAvailableStartIndex == 0)
                 return;
 
-            mGraphicsDevice.VertexDeclaration = mVertexDeclration;
+            mGraphicsDevice.VertexDeclaration = mVertexDeclaration;
             mEffect.Parameters["View"].SetValue(view);
             mEffect.Parameters["Projection"].SetValue(projection);
             mEffect.Parameters["LightDirection"].SetValue(TRenderManager.sSunDirection);

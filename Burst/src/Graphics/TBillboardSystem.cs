@@ -69,7 +69,7 @@ namespace Burst.Graphics
             SetCapacity(50);
 
             // GraphicsDevice에 세팅할 버텍스 포맷 생성
-            mVertexDeclration = new VertexDeclaration(mGraphicsDevice, TBillboardParticleBase.VertexElements);
+            mVertexDeclaration = new VertexDeclaration(mGraphicsDevice, TBillboardParticleBase.VertexElements);
 
             // 이펙트 로드 및 파라미터 설정
             mEffect = mContentManager.Load<Effect>("Effect//Billboard").Clone(mGraphicsDevice);
@@ -93,7 +93,7 @@ namespace Burst.Graphics
             SetCapacity(capacity);
 
             // GraphicsDevice에 세팅할 버텍스 포맷 생성
-            mVertexDeclration = new VertexDeclaration(mGraphicsDevice, TBillboardParticleBase.VertexElements);
+            mVertexDeclaration = new VertexDeclaration(mGraphicsDevice, TBillboardParticleBase.VertexElements);
 
             // 이펙트 로드 및 파라미터 설정
             mEffect = mContentManager.Load<Effect>("Effect//Billboard").Clone(mGraphicsDevice);
@@ -147,7 +147,7 @@ namespace Burst.Graphics
                 return;
 
             // GraphicsDevice에 버텍스 포맷 설정
-            mGraphicsDevice.VertexDeclaration = mVertexDeclration;
+            mGraphicsDevice.VertexDeclaration = mVertexDeclaration;
 
             // 이펙트 파라미터 설정
             mEffect.Parameters["View"].SetValue(view);

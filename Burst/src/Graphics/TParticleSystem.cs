@@ -17,7 +17,7 @@ namespace Burst.Graphics
     {
         protected GraphicsDevice mGraphicsDevice;
         protected ContentManager mContentManager;
-        protected VertexDeclaration mVertexDeclration;
+        protected VertexDeclaration mVertexDeclaration;
 
         protected bool mIsDepthBufferEnabled = false;
         

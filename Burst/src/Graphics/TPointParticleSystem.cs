@@ -24,7 +24,7 @@ namespace Burst.Graphics
         {
             // The declaration is built from the same element table as the vertex struct, so the
             // two stay in step.
-            mVertexDeclration = new VertexDeclaration(mGraphicsDevice, TPointParticleBase.VertexElements);
+            mVertexDeclaration = new VertexDeclaration(mGraphicsDevice, TPointParticleBase.VertexElements);
 
             mBaseParticles = new TPointParticleBase[mMaxParticle];
             mParticles = new TPointParticle[mMaxParticle];
@@ -41,7 +41,7 @@ namespace Burst.Graphics
         public TPointParticleSystem(GraphicsDevice graphicsDevice, ContentManager contentManager, int maxParticle)
             : base(graphicsDevice, contentManager, maxParticle)
         {
-            mVertexDeclration = new VertexDeclaration(mGraphicsDevice, TPointParticleBase.VertexElements);
+            mVertexDeclaration = new VertexDeclaration(mGraphicsDevice, TPointParticleBase.VertexElements);
 
             mBaseParticles = new TPointParticleBase[mMaxParticle];
             mParticles = new TPointParticle[mMaxParticle];
@@ -145,7 +145,7 @@ namespace Burst.Graphics
 
             mGraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Clamp;
             mGraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Clamp;
-            mGraphicsDevice.VertexDeclaration = mVertexDeclration;
+            mGraphicsDevice.VertexDeclaration = mVertexDeclaration;
 
 
             mEffect.Parameters["Projection"].SetValue(projection);
