@@ -15,7 +15,7 @@ namespace Burst.GUI
     {
         // Delegate
         public delegate void TButtonEvent(TButton button);
-        public delegate void TButtonPressEvent(TButton button, PlayerIndex playIndex);
+        public delegate void TButtonPressEvent(TButton button, PlayerIndex playerIndex);
 
         //----------------------------------------------------------
         // Constructor

@@ -54,7 +54,7 @@ namespace Burst.Graphics
         /// <summary>
         /// bind parameters that are constant for a frame or more
         /// </summary>
-        public void BindSharedParameters(Matrix view, Matrix projection, Vector3 cameraPostiion,
+        public void BindSharedParameters(Matrix view, Matrix projection, Vector3 cameraPosition,
             Color ambientLightColor, Vector3 sunDirection, Color sunColor, 
             List<TPointLightNode> pointLights)
         {
@@ -68,7 +68,7 @@ namespace Burst.Graphics
             {
                 effect.Parameters["view"].SetValue(view);
                 effect.Parameters["projection"].SetValue(projection);
-                effect.Parameters["cameraPosition"].SetValue(cameraPostiion);
+                effect.Parameters["cameraPosition"].SetValue(cameraPosition);
                 effect.Parameters["ambientLightColor"].SetValue(ambientLightColor.ToVector4());
                 effect.Parameters["sunDirection"].SetValue(sunDirection);
                 effect.Parameters["sunColor"].SetValue(sunColor.ToVector4());

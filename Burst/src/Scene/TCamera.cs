@@ -320,9 +320,9 @@ namespace Burst.Scene
         /// <summary>
         /// Only sets the targets; the camera reaches them gradually over later Update calls.
         /// </summary>
-        public void SetPositionAndTarget(Vector3 postiion, Vector3 lookAtPosition)
+        public void SetPositionAndTarget(Vector3 position, Vector3 lookAtPosition)
         {
-            mTargetPosition = postiion;
+            mTargetPosition = position;
             mLookAtTargetPosition = lookAtPosition;
         }
 
