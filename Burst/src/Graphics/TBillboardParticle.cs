@@ -95,7 +95,7 @@ namespace Burst.Graphics
         public TParticleEmitter mEmitter;
         public TBillboardParticleBase mParticleBase;
 
-        public Vector3 mLastPosition;
+        public Vector3 mVelocity;
         public Vector3 mAcceleration;
 
         public float mLifeTime;
@@ -110,9 +110,8 @@ namespace Burst.Graphics
             mEmitter = emitter;
             mParticleBase = particleBase;
 
-            // Despite its name, this field is the velocity: Update adds acceleration to it and
-            // then adds it to the position.
-            mLastPosition = velocity;
+            // Update adds acceleration to the velocity and then adds it to the position.
+            mVelocity = velocity;
             mAcceleration = acceleration;
 
             mLifeTime = lifeTime;
@@ -135,13 +134,13 @@ namespace Burst.Graphics
             mParticleBase.mLastPosition.Z = mParticleBase.mPosition.Z;
 
             // update position physics
-            mLastPosition.X += mAcceleration.X * dt;
-            mLastPosition.Y += mAcceleration.Y * dt;
-            mLastPosition.Z += mAcceleration.Z * dt;
+            mVelocity.X += mAcceleration.X * dt;
+            mVelocity.Y += mAcceleration.Y * dt;
+            mVelocity.Z += mAcceleration.Z * dt;
 
-            mParticleBase.mPosition.X += mLastPosition.X * dt;
-            mParticleBase.mPosition.Y += mLastPosition.Y * dt;
-            mParticleBase.mPosition.Z += mLastPosition.Z * dt;
+            mParticleBase.mPosition.X += mVelocity.X * dt;
+            mParticleBase.mPosition.Y += mVelocity.Y * dt;
+            mParticleBase.mPosition.Z += mVelocity.Z * dt;
 
             // update fade over time if required
             if (mEmitter != null && mEmitter.IsFadeOut)

@@ -171,8 +171,7 @@ namespace Burst.Graphics
             mParticles[mAvailableStartIndex].mParticleBase.mLastPosition = position;
             mParticles[mAvailableStartIndex].mParticleBase.mTexCoordAndSize.Z = size;
             mParticles[mAvailableStartIndex].mParticleBase.mTexCoordAndSize.W = size;
-            // The velocity argument is stored in mLastPosition.
-            mParticles[mAvailableStartIndex].mLastPosition = velocity;
+            mParticles[mAvailableStartIndex].mVelocity = velocity;
             mParticles[mAvailableStartIndex].mAcceleration = acceleration;
             mParticles[mAvailableStartIndex].mLifeTime = lifeTime;
             // Remaining life starts at the full lifetime.
