@@ -99,11 +99,11 @@ namespace Burst.Graphics
             BlendFunction alphaBlendOp = mGraphicsDevice.RenderState.AlphaBlendOperation;
             Blend srcBlend = mGraphicsDevice.RenderState.SourceBlend;
             Blend destBlend = mGraphicsDevice.RenderState.DestinationBlend;
-            bool isSeparateAlphb = mGraphicsDevice.RenderState.SeparateAlphaBlendEnabled;
+            bool isSeparateAlphaBlend = mGraphicsDevice.RenderState.SeparateAlphaBlendEnabled;
             bool isAlphaTest = mGraphicsDevice.RenderState.AlphaTestEnable;
             CompareFunction alphaFunc = mGraphicsDevice.RenderState.AlphaFunction;
             int referenceAlpha = mGraphicsDevice.RenderState.ReferenceAlpha;
-            bool zEnabled = mGraphicsDevice.RenderState.DepthBufferWriteEnable;
+            bool depthBufferWriteEnabled = mGraphicsDevice.RenderState.DepthBufferWriteEnable;
             bool depthBufferEnabled = mGraphicsDevice.RenderState.DepthBufferEnable;
 
 
@@ -138,7 +138,7 @@ namespace Burst.Graphics
             }
 
             // Depth writes are turned off so translucent sprites do not hide one another.
-            if (zEnabled)
+            if (depthBufferWriteEnabled)
             {
                 mGraphicsDevice.RenderState.DepthBufferWriteEnable = false;
             }
@@ -198,9 +198,9 @@ namespace Burst.Graphics
                 mGraphicsDevice.RenderState.DepthBufferEnable = depthBufferEnabled;
             }
 
-            if(mGraphicsDevice.RenderState.DepthBufferWriteEnable != zEnabled)
+            if(mGraphicsDevice.RenderState.DepthBufferWriteEnable != depthBufferWriteEnabled)
             {
-                mGraphicsDevice.RenderState.DepthBufferWriteEnable = zEnabled;
+                mGraphicsDevice.RenderState.DepthBufferWriteEnable = depthBufferWriteEnabled;
             }
         }
 
