@@ -443,19 +443,19 @@ namespace Burst.GUI
                       new Rectangle(29, 103, 29, 409), new Rectangle(58, 103, 29, 409)});
 
                 // All ship entries share the same panel region as their third rectangle.
-                Rectangle mPanelBound = new Rectangle(373, 417, 126, 95);
+                Rectangle panelBound = new Rectangle(373, 417, 126, 95);
                 mButtonBounds.Add("Ship_Duck", new Rectangle[3] { new Rectangle(297, 0, 121, 89), 
-                      new Rectangle(437, 68, 54, 54), mPanelBound});
+                      new Rectangle(437, 68, 54, 54), panelBound});
                 mButtonBounds.Add("Ship_Forky", new Rectangle[3] { new Rectangle(299, 88, 121, 89), 
-                      new Rectangle(438, 306, 54, 54), mPanelBound});
+                      new Rectangle(438, 306, 54, 54), panelBound});
                 mButtonBounds.Add("Ship_Bath", new Rectangle[3] { new Rectangle(295, 179, 121, 89), 
-                      new Rectangle(438, 8, 54, 54), mPanelBound});
+                      new Rectangle(438, 8, 54, 54), panelBound});
                 mButtonBounds.Add("Ship_Rubber", new Rectangle[3] { new Rectangle(300, 264, 121, 89), 
-                      new Rectangle(438, 126, 54, 54), mPanelBound});
+                      new Rectangle(438, 126, 54, 54), panelBound});
                 mButtonBounds.Add("Ship_Fish", new Rectangle[3] { new Rectangle(200, 334, 121, 89), 
-                      new Rectangle(437, 245, 54, 54), mPanelBound});
+                      new Rectangle(437, 245, 54, 54), panelBound});
                 mButtonBounds.Add("Ship_Shark", new Rectangle[3] { new Rectangle(212, 418, 121, 89), 
-                      new Rectangle(438, 187, 54, 54), mPanelBound});
+                      new Rectangle(438, 187, 54, 54), panelBound});
             }
         }
     }
