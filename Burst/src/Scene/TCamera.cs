@@ -290,17 +290,15 @@ namespace Burst.Scene
             Vector3 currentDir = mTargetPosition - mPosition;
             if (currentDir.LengthSquared() > 0.01f)
             {
-                float temp = 1 - mPositionBlendRatio;
-                mPosition = mTargetPosition * mPositionBlendRatio + mPosition * temp;
+                mPosition = mTargetPosition * mPositionBlendRatio + mPosition * (1 - mPositionBlendRatio);
                 mIsMatricesOutdated = true;
             }
 
             currentDir = mLookAtTargetPosition - mLookAtPosition;
             if (currentDir.LengthSquared() > 0.01f)
             {
-                float temp = 1 - mLookAtPositionBlendRatio;
                 mLookAtPosition = mLookAtTargetPosition * mLookAtPositionBlendRatio +
-                    mLookAtPosition * temp;
+                    mLookAtPosition * (1 - mLookAtPositionBlendRatio);
                 mIsMatricesOutdated = true;
             }
         }
