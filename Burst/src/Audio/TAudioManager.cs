@@ -38,7 +38,7 @@ namespace Burst.Audio
 
 
         /// <summary>
-        /// XNA AudioListner.  Currently one audio listener for the whole game.
+        /// XNA AudioListener.  Currently one audio listener for the whole game.
         /// </summary>
         private static AudioListener mAudioListener = new AudioListener();
 
