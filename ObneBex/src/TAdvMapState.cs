@@ -117,7 +117,7 @@ namespace ObneBex.Game
 
                 if (HasCancelSignal())
                 {
-                    mGameStateManager.SetActiveGameState(new TTittleState());
+                    mGameStateManager.SetActiveGameState(new TTitleState());
                 }
             }
 

@@ -751,7 +751,7 @@ namespace ObneBex.Game
 		/// <param name="playerIndex"></param>
 		private void ReturnToTitle( TButton button, PlayerIndex playerIndex )
 		{
-			mGameStateManager.SetActiveGameState( new TTittleState() );
+			mGameStateManager.SetActiveGameState( new TTitleState() );
 		}
 
 		/// <summary>

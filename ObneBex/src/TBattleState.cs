@@ -510,7 +510,7 @@ namespace ObneBex.Game
 
         private void ReturnToTitle(TButton button, PlayerIndex playerIndex)
         {
-            mGameStateManager.SetActiveGameState(new TTittleState());
+            mGameStateManager.SetActiveGameState(new TTitleState());
         }
 
         #region Particle

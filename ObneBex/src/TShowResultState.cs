@@ -347,7 +347,7 @@ namespace ObneBex.Game
         {
             if (HasNextSignal())
             {
-                mGameStateManager.SetActiveGameState(new TTittleState());
+                mGameStateManager.SetActiveGameState(new TTitleState());
             }
         }
         #endregion

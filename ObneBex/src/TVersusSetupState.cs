@@ -105,7 +105,7 @@ namespace ObneBex.Game
 
             if (HasCancelSignal())
             {
-                mGameStateManager.SetActiveGameState(new TTittleState());
+                mGameStateManager.SetActiveGameState(new TTitleState());
             }
 
             // Runs after the GUI update so it reads this frame's up/down actions. Focus movement

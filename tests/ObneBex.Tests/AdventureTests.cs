@@ -14,7 +14,7 @@ namespace ObneBex.Tests
         // Title, Adventure, then the map's first altar (Score) opens its level choice.
         static void OpenScoreAltar(GameDriver d)
         {
-            d.WaitFor<TTittleState>();
+            d.WaitFor<TTitleState>();
             d.Press("Down"); d.Press("Down"); d.Press("Enter");
             d.WaitFor<TAdvMapState>();
             d.Press("Enter");

@@ -35,7 +35,7 @@ namespace ObneBex.Tests
 
         static TArcadeState StartStage(GameDriver driver, TArcadeState stage)
         {
-            driver.WaitFor<TTittleState>();
+            driver.WaitFor<TTitleState>();
             driver.Game.GameStateManager.SetActiveGameState(stage);
             driver.WaitFor<TArcadeState>();
             driver.Frames(250); // countdown
@@ -54,7 +54,7 @@ namespace ObneBex.Tests
         {
             using (GameDriver driver = new GameDriver())
             {
-                driver.WaitFor<TTittleState>();
+                driver.WaitFor<TTitleState>();
                 driver.Press("Enter"); // Arcade
                 driver.Frames(60);
                 driver.Press("Enter"); // Single
@@ -98,7 +98,7 @@ namespace ObneBex.Tests
                 driver.Frames(130);
                 driver.Press("Down");
                 driver.Press("Enter");
-                Next<TTittleState>(driver, retried);
+                Next<TTitleState>(driver, retried);
             }
         }
 
@@ -132,7 +132,7 @@ namespace ObneBex.Tests
         {
             using (GameDriver driver = new GameDriver())
             {
-                driver.WaitFor<TTittleState>();
+                driver.WaitFor<TTitleState>();
                 Hold(driver, 1, "Pad1", "Pad2");
                 driver.Press("Pad1.A"); // Arcade
                 driver.Frames(60);

@@ -26,7 +26,7 @@ namespace ObneBex.Tests
 
         static Battle Start(GameDriver driver, params TPlayer.TRole[] roles)
         {
-            driver.WaitFor<TTittleState>();
+            driver.WaitFor<TTitleState>();
             Battle battle = new Battle(roles);
             driver.Game.GameStateManager.SetActiveGameState(battle);
             return driver.WaitFor<Battle>();

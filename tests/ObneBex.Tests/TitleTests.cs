@@ -14,7 +14,7 @@ namespace ObneBex.Tests
         {
             using (GameDriver driver = new GameDriver())
             {
-                driver.WaitFor<TTittleState>();
+                driver.WaitFor<TTitleState>();
                 Assert.True(TSaveData.HasLoaded);
                 Assert.Contains("<string>Aster</string>", File.ReadAllText(driver.SavePath));
                 Assert.Equal("Aster", TSaveData.HighScoreData.PlayerNames[0]);
@@ -37,7 +37,7 @@ namespace ObneBex.Tests
             using (GameDriver driver = new GameDriver("<?xml version=\"1.0\"?><THighScoreData><PlayerNames>" + names +
                 "</PlayerNames><Scores>" + scores + "</Scores><Count>10</Count></THighScoreData>"))
             {
-                driver.WaitFor<TTittleState>();
+                driver.WaitFor<TTitleState>();
                 driver.Press("Down");
                 driver.Press("Down");
                 driver.Press("Down");
@@ -50,7 +50,7 @@ namespace ObneBex.Tests
                 for (int i = 0; i < 11 && driver.State is TShowResultState; i++)
                     driver.Press("Z");
                 driver.Press("Enter");
-                driver.WaitFor<TTittleState>();
+                driver.WaitFor<TTitleState>();
             }
         }
 
@@ -59,7 +59,7 @@ namespace ObneBex.Tests
         {
             using (GameDriver driver = new GameDriver())
             {
-                driver.WaitFor<TTittleState>();
+                driver.WaitFor<TTitleState>();
                 driver.Press("Enter");
                 driver.Frames(60);
                 driver.Press("Escape");
@@ -74,7 +74,7 @@ namespace ObneBex.Tests
                 using (GameDriver driver = new GameDriver())
                 {
                     driver.Press(pads);
-                    driver.WaitFor<TTittleState>();
+                    driver.WaitFor<TTitleState>();
                     driver.Press("Pad1.A");
                     driver.Frames(60);
                     driver.Press("Pad1.DPadDown");

@@ -29,7 +29,7 @@ namespace ObneBex.Tests
         {
             using (GameDriver driver = new GameDriver())
             {
-                driver.WaitFor<TTittleState>();
+                driver.WaitFor<TTitleState>();
                 driver.Press("Pad1");
                 Press(driver, "DPadDown", "A");
                 driver.WaitFor<TVersusSetupState>();
@@ -56,7 +56,7 @@ namespace ObneBex.Tests
         {
             using (GameDriver driver = new GameDriver())
             {
-                driver.WaitFor<TTittleState>();
+                driver.WaitFor<TTitleState>();
                 driver.Game.GameStateManager.SetActiveGameState(new TVersusSetupState(2));
                 driver.WaitFor<TVersusSetupState>();
                 Assert.Equal(4, driver.DrawnTexts().Count(t => t == "None"));
@@ -68,7 +68,7 @@ namespace ObneBex.Tests
         {
             using (GameDriver driver = new GameDriver())
             {
-                driver.WaitFor<TTittleState>();
+                driver.WaitFor<TTitleState>();
                 driver.Press("Pad1");
                 TPlayer.TRole[] roles = { TPlayer.TRole.Player1, TPlayer.TRole.None, TPlayer.TRole.Com, TPlayer.TRole.None };
                 driver.Game.GameStateManager.SetActiveGameState(

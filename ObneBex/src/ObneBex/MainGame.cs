@@ -29,7 +29,7 @@ namespace ObneBex
 
             // The title state is the first active state. base.Initialize must run first so the
             // state manager exists.
-            mGameStateManager.SetActiveGameState(new TTittleState());
+            mGameStateManager.SetActiveGameState(new TTitleState());
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace ObneBex.Game
 	/// panel before showing the arcade sub-menu. Saved data is loaded from Update while this state
 	/// is active.
 	/// </summary>
-	public class TTittleState : TGameState
+	public class TTitleState : TGameState
 	{
 		private SpriteBatch mSpriteBatch;
 		private Texture2D mBackgroundTexture;
@@ -44,7 +44,7 @@ namespace ObneBex.Game
 		private Vector2 mCurrentSize;
 		private TGUILayout mPendingLayout;
 		
-		public TTittleState()
+		public TTitleState()
 		{
 		}
 		
@@ -58,7 +58,7 @@ namespace ObneBex.Game
 			mBackgroundTexture = baseGame.ContentManager.Load<Texture2D>(@"Background/Bkgd_title");
 			mInterfaceTexture = baseGame.Content.Load<Texture2D>(@"Texture//inGame_HD");
 
-			// Tittle
+			// Title
 			mViewport = baseGame.Viewport;
 			Vector2 center = new Vector2(mViewport.Width / 2, mViewport.Height / 2);
 			// The logo is centered horizontally and sits 20 pixels below the title band. The band
