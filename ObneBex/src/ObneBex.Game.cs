@@ -19,7 +19,7 @@ namespace ObneBex.Game {
         private List<Rectangle> mNextGemBounds = new List<Rectangle>();
 
         public TGridRenderer(SpriteBatch spriteBatch, ContentManager contentManager, Texture2D gemsTexture) {
-            mContentManger = contentManager;
+            mContentManager = contentManager;
             mGemsTexture = gemsTexture;
             mSpriteBatch = spriteBatch;
             mFont = contentManager.Load<SpriteFont>("FakePlastic");
@@ -353,7 +353,7 @@ namespace ObneBex.Game {
             get { return mGemBounds; }
         }
 
-        private ContentManager mContentManger;
+        private ContentManager mContentManager;
         private SpriteBatch mSpriteBatch;
         private SpriteFont mFont;
         private Rectangle mGridBackgroundBound;
