@@ -335,7 +335,7 @@ namespace ObneBex.Game
         /// The left wall counts as blocked, as does an occupied cell in the pivot's row to the
         /// left. As in the moves, a row above the grid holds nothing.
         /// </summary>
-        private bool HasLeftBonud(int gemIndex)
+        private bool HasLeftBound(int gemIndex)
         {
             if (mGems[gemIndex].mPoint.X <= 0)
             {
@@ -385,7 +385,7 @@ namespace ObneBex.Game
             bool needRotateWithHighGemInLowBound = false;
 
 
-            needRotateWithHighGemInLeftBound |= HasLeftBonud(1);
+            needRotateWithHighGemInLeftBound |= HasLeftBound(1);
             needRotateWithHighGemInRightBound |= HasRightBound(1);
             needRotateWithHighGemInLowBound |= HasLowBound(1);
 
