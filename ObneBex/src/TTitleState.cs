@@ -30,7 +30,7 @@ namespace ObneBex.Game
 		//Title
 		private Viewport mViewport;
 		private Vector2 mTitleLeftTop;
-		private Rectangle mTitleBackgronudDest;
+		private Rectangle mTitleBackgroundDest;
 		
 		// Menu and GUI
 		private TGUILayout mMainMenuLayout;
@@ -65,7 +65,7 @@ namespace ObneBex.Game
 			// top is a third of the half height, e.g. 720 high gives 360 - 240 = 120.
 			mTitleLeftTop = new Vector2(center.X - TRect.sRects[(int)TRect.TRectType.Title].Width / 2, 
 				                        center.Y - center.Y * 0.6667f + 20);
-			mTitleBackgronudDest = new Rectangle(0,
+			mTitleBackgroundDest = new Rectangle(0,
 				                                 (int)(center.Y - center.Y * 0.6667f), 
 												 mViewport.Width, TRect.sRects[(int)TRect.TRectType.TitleBackground].Height);
 
@@ -235,7 +235,7 @@ namespace ObneBex.Game
 			mSpriteBatch.Draw (mBackgroundTexture,
 				new Rectangle (0, 0, mViewport.Width, mViewport.Height),
 				Color.White);
-			mSpriteBatch.Draw (mInterfaceTexture, mTitleBackgronudDest,
+			mSpriteBatch.Draw (mInterfaceTexture, mTitleBackgroundDest,
 				TRect.sRects [(int)TRect.TRectType.TitleBackground], Color.White);
 			mSpriteBatch.Draw (mInterfaceTexture, mTitleLeftTop,
 				TRect.sRects [(int)TRect.TRectType.Title], Color.White);
@@ -291,12 +291,12 @@ namespace ObneBex.Game
 		private void DrawMenuBackgroundFrame()
 		{
 			Point origin = new Point(mViewport.Width / 2, mViewport.Height / 2);
-			Rectangle centerfToAreaRect = new Rectangle (origin.X - (int)mCurrentSize.X / 2, origin.Y,
+			Rectangle centerAreaRect = new Rectangle (origin.X - (int)mCurrentSize.X / 2, origin.Y,
 				(int)mCurrentSize.X, 
 				(int)mCurrentSize.Y);
 			
 			// Center background
-			mSpriteBatch.Draw (mInterfaceTexture, centerfToAreaRect,
+			mSpriteBatch.Draw (mInterfaceTexture, centerAreaRect,
 				TRect.sRects[(int)TRect.TRectType.FrameCenter], Color.White);
   
 			// Corners
@@ -304,22 +304,22 @@ namespace ObneBex.Game
 			Color color = Color.White;
 			// sourceRect is reused as the destination for the corners, so its size stays that of
 			// the left-top corner piece. All four corners are assumed to share that size.
-			sourceRect.X = centerfToAreaRect.X - sourceRect.Width;
-			sourceRect.Y = centerfToAreaRect.Y - sourceRect.Height;
+			sourceRect.X = centerAreaRect.X - sourceRect.Width;
+			sourceRect.Y = centerAreaRect.Y - sourceRect.Height;
 			mSpriteBatch.Draw (mInterfaceTexture, sourceRect,
 				TRect.sRects [(int)TRect.TRectType.FrameLeftTop],
 				color);
-			sourceRect.X = centerfToAreaRect.Right;
+			sourceRect.X = centerAreaRect.Right;
 			mSpriteBatch.Draw (mInterfaceTexture, sourceRect,
 				TRect.sRects [(int)TRect.TRectType.FrameRightTop],
 				color);
 			// The order of the corner draws matters: each one moves only X or Y from the previous
 			// position, going clockwise from the left top.
-			sourceRect.Y = centerfToAreaRect.Bottom;
+			sourceRect.Y = centerAreaRect.Bottom;
 			mSpriteBatch.Draw (mInterfaceTexture, sourceRect,
 				TRect.sRects [(int)TRect.TRectType.FrameRightBottom],
 				color);
-			sourceRect.X = centerfToAreaRect.X - sourceRect.Width;
+			sourceRect.X = centerAreaRect.X - sourceRect.Width;
 			mSpriteBatch.Draw (mInterfaceTexture, sourceRect,
 				TRect.sRects [(int)TRect.TRectType.FrameLeftBottom],
 				color);
@@ -328,24 +328,24 @@ namespace ObneBex.Game
 			color = Color.White;
 			// Side thickness comes from the corner size left in sourceRect, so the sides line up
 			// with the corners.
-			Rectangle topSide = new Rectangle (centerfToAreaRect.X, centerfToAreaRect.Y - sourceRect.Height,
-				centerfToAreaRect.Width, 
+			Rectangle topSide = new Rectangle (centerAreaRect.X, centerAreaRect.Y - sourceRect.Height,
+				centerAreaRect.Width, 
 				sourceRect.Height);
 			mSpriteBatch.Draw (mInterfaceTexture, topSide,
 				TRect.sRects [(int)TRect.TRectType.FrameTop],
 				color);
-			topSide.Y = centerfToAreaRect.Bottom;
+			topSide.Y = centerAreaRect.Bottom;
 			mSpriteBatch.Draw (mInterfaceTexture, topSide,
 				TRect.sRects [(int)TRect.TRectType.FrameBottom],
 				color);
-			Rectangle side = new Rectangle (centerfToAreaRect.X - sourceRect.Width,
-				centerfToAreaRect.Y,
+			Rectangle side = new Rectangle (centerAreaRect.X - sourceRect.Width,
+				centerAreaRect.Y,
 				sourceRect.Width, 
-				centerfToAreaRect.Height);
+				centerAreaRect.Height);
 			mSpriteBatch.Draw (mInterfaceTexture, side,
 				TRect.sRects [(int)TRect.TRectType.FrameLeft],
 				color);
-			side.X = centerfToAreaRect.Right;
+			side.X = centerAreaRect.Right;
 			mSpriteBatch.Draw (mInterfaceTexture, side,
 				TRect.sRects [(int)TRect.TRectType.FrameRight],
 				color);
