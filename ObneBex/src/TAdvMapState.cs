@@ -211,7 +211,7 @@ namespace ObneBex.Game
         {
             mGuiManager.LoadFont("Arial");
             mGuiManager.AddSkin("Texture/inGame_HD");
-            mGuiManager.AddButtonBound("Black", new Rectangle[] { TRect.sRects[75] });
+            mGuiManager.AddButtonBound("Black", new Rectangle[] { TRect.sRects[(int)TRect.TRectType.Black] });
 
 
             mMainPageLayout = new TGUILayout(mGuiManager);
@@ -291,10 +291,10 @@ namespace ObneBex.Game
                     int margin = 5;
                     Color color = Color.Aquamarine;
                     Rectangle focusRect = new Rectangle(rect.Left, rect.Top - margin, rect.Width, margin);
-                    mSpriteBatch.Draw(mInterfaceTexture, focusRect, TRect.sRects[76], color);
+                    mSpriteBatch.Draw(mInterfaceTexture, focusRect, TRect.sRects[(int)TRect.TRectType.White], color);
 
                     focusRect.Y = rect.Bottom;
-                    mSpriteBatch.Draw(mInterfaceTexture, focusRect, TRect.sRects[76], color);
+                    mSpriteBatch.Draw(mInterfaceTexture, focusRect, TRect.sRects[(int)TRect.TRectType.White], color);
 
 
                 }

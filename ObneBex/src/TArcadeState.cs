@@ -91,8 +91,8 @@ namespace ObneBex.Game
 					new TResultMessage( new Vector2( x + 35, y + distanceY * 2 ),	TRect.TRectType.Score ),
 					new TResultMessage( new Vector2( x, y + distanceY * 2 + 2 ),	TRect.TRectType.Player1 ),
 
-					new TResultMessage( new Vector2( x + mGridRenderer.Bounds[30].Width, y ),				TRect.TRectType.Bonus ),
-					new TResultMessage( new Vector2( x + mGridRenderer.Bounds[32].Width, y + distanceY ),	TRect.TRectType.Bonus ),
+					new TResultMessage( new Vector2( x + mGridRenderer.Bounds[(int)TRect.TRectType.Combo].Width, y ),				TRect.TRectType.Bonus ),
+					new TResultMessage( new Vector2( x + mGridRenderer.Bounds[(int)TRect.TRectType.Time].Width, y + distanceY ),	TRect.TRectType.Bonus ),
 				};
 				mBonus = new float[3];
 			}
@@ -107,8 +107,8 @@ namespace ObneBex.Game
 					new TResultMessage( new Vector2( x, y + distanceY * 2 + 2 ),			TRect.TRectType.Player1 ),
 					new TResultMessage( new Vector2( x, y + distanceY * 3 + 2 ),			TRect.TRectType.Player2 ),
 
-					new TResultMessage( new Vector2( x + mGridRenderer.Bounds[30].Width, y ),				TRect.TRectType.Bonus ),
-					new TResultMessage( new Vector2( x + mGridRenderer.Bounds[32].Width, y + distanceY ),	TRect.TRectType.Bonus ),
+					new TResultMessage( new Vector2( x + mGridRenderer.Bounds[(int)TRect.TRectType.Combo].Width, y ),				TRect.TRectType.Bonus ),
+					new TResultMessage( new Vector2( x + mGridRenderer.Bounds[(int)TRect.TRectType.Time].Width, y + distanceY ),	TRect.TRectType.Bonus ),
 				};
 				mBonus = new float[4];
 			}
@@ -116,10 +116,10 @@ namespace ObneBex.Game
 			// Level
 			mTimeRemain = new TimeSpan( 0, 8, 0 );
 			Vector2 center = new Vector2( viewport.Width * 0.5f, viewport.Height * 0.25f );
-			float timeCenterX = mGridRenderer.Bounds[39].Width / 2;
-			float timeColonWidth = mGridRenderer.Bounds[0].Width;
-			Rectangle timeRect = mGridRenderer.Bounds[0];
-			Rectangle levelRect = mGridRenderer.Bounds[32];
+			float timeCenterX = mGridRenderer.Bounds[(int)TRect.TRectType.Colon].Width / 2;
+			float timeColonWidth = mGridRenderer.Bounds[(int)TRect.TRectType.Zero].Width;
+			Rectangle timeRect = mGridRenderer.Bounds[(int)TRect.TRectType.Zero];
+			Rectangle levelRect = mGridRenderer.Bounds[(int)TRect.TRectType.Time];
 			mTimeLeftTop = new Vector2[]
 			{
 				new Vector2( center.X - levelRect.Width / 2, center.Y ),									// Level:
@@ -128,7 +128,7 @@ namespace ObneBex.Game
 				new Vector2( center.X + 5, center.Y + timeRect.Height ),									// 0
 				new Vector2( center.X + 25, center.Y + timeRect.Height )									// 0
 			};
-			Rectangle levelNumberRect = mGridRenderer.Bounds[33];
+			Rectangle levelNumberRect = mGridRenderer.Bounds[(int)TRect.TRectType.Level];
 			mLevelLeftTop = new Vector2[]
 			{
 				new Vector2( center.X - levelNumberRect.Width / 2, center.Y - levelNumberRect.Height - timeRect.Height ),
@@ -278,7 +278,7 @@ namespace ObneBex.Game
 			}
 
 			// VS.
-			Rectangle versus = mGridRenderer.Bounds[25];
+			Rectangle versus = mGridRenderer.Bounds[(int)TRect.TRectType.VS];
 			mGridRenderer.DrawMessage( TRect.TRectType.VS, new Vector2( ( mViewport.Width - versus.Width ) / 2, ( mViewport.Height - versus.Height ) / 2 ) );
 
 			mSpriteBatch.End();

@@ -108,7 +108,7 @@ namespace ObneBex.Game
 
 
             // Init paramters for display scores
-            mHighScoreLeftTop = new Vector2(mCenter.X - TRect.sRects[56].Width / 2, mCenter.Y - 300);
+            mHighScoreLeftTop = new Vector2(mCenter.X - TRect.sRects[(int)TRect.TRectType.HighestScores].Width / 2, mCenter.Y - 300);
 
             // One slot per stored score, sized from the loaded save data, so the draw loop and the
             // animation follow its Count.
@@ -118,7 +118,7 @@ namespace ObneBex.Game
 
 
             float top = mCenter.Y - 200f;
-            Rectangle rect = TRect.sRects[0];
+            Rectangle rect = TRect.sRects[(int)TRect.TRectType.Zero];
 
             for (int index = 0; index < mScorePositions.Length; ++index)
             {
@@ -165,7 +165,7 @@ namespace ObneBex.Game
             Rectangle rect = new Rectangle(0, 0, mViewport.Width, mViewport.Height);
             mSpriteBatch.Draw(mBackgroundTexture, rect, Color.White);
             DrawMenuBackgroundFrame();
-            mSpriteBatch.Draw(mInterfaceTexture, mHighScoreLeftTop, TRect.sRects[56], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, mHighScoreLeftTop, TRect.sRects[(int)TRect.TRectType.HighestScores], Color.White);
 
 
 
@@ -191,37 +191,37 @@ namespace ObneBex.Game
                 (int)mCurrentSize.X,
                 (int)mCurrentSize.Y);
 
-            mSpriteBatch.Draw(mInterfaceTexture, rect, TRect.sRects[64], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, rect, TRect.sRects[(int)TRect.TRectType.FrameCenter], Color.White);
 
-            Rectangle tRect = TRect.sRects[60];
+            Rectangle tRect = TRect.sRects[(int)TRect.TRectType.FrameLeftTop];
             Color color = Color.White;
 
             tRect.X = rect.X - tRect.Width;
             tRect.Y = rect.Y - tRect.Height;
 
-            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[60], color);
+            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[(int)TRect.TRectType.FrameLeftTop], color);
 
             tRect.X = rect.Right;
-            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[62], color);
+            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[(int)TRect.TRectType.FrameRightTop], color);
 
             tRect.Y = rect.Bottom;
-            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[68], color);
+            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[(int)TRect.TRectType.FrameRightBottom], color);
 
             tRect.X = rect.X - tRect.Width;
-            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[66], color);
+            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[(int)TRect.TRectType.FrameLeftBottom], color);
 
             color = Color.White;
 
             tRect = new Rectangle(rect.X, rect.Y - tRect.Height, rect.Width, tRect.Height);
-            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[61], color);
+            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[(int)TRect.TRectType.FrameTop], color);
             tRect.Y = rect.Bottom;
-            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[67], color);
+            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[(int)TRect.TRectType.FrameBottom], color);
 
-            tRect = new Rectangle(rect.X - TRect.sRects[60].Width, rect.Y, TRect.sRects[60].Width, rect.Height);
-            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[63], color);
+            tRect = new Rectangle(rect.X - TRect.sRects[(int)TRect.TRectType.FrameLeftTop].Width, rect.Y, TRect.sRects[(int)TRect.TRectType.FrameLeftTop].Width, rect.Height);
+            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[(int)TRect.TRectType.FrameLeft], color);
 
             tRect.X = rect.Right;
-            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[65], color);
+            mSpriteBatch.Draw(mInterfaceTexture, tRect, TRect.sRects[(int)TRect.TRectType.FrameRight], color);
         }
 
         private void DrawScores()

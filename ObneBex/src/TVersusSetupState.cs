@@ -141,7 +141,7 @@ namespace ObneBex.Game
             mSpriteBatch.DrawString(mFont, strBuilder, new Vector2(mLefTops[0].X, mLefTops[0].Y - 100), Color.White);
             
             // Versus icon drawn in the gap between the two sides' role buttons.
-            mSpriteBatch.Draw(mInterfaceTexture, mLefTops[2], TRect.sRects[25], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, mLefTops[2], TRect.sRects[(int)TRect.TRectType.VS], Color.White);
 
             mSpriteBatch.DrawString(mFont, "Time: ", mLefTops[0], Color.White);
             // Time index 0 means no limit, so no minutes are shown.
@@ -171,8 +171,8 @@ namespace ObneBex.Game
             if (mIsChoosingRole)
             {
                 //Draw the arrow buttons.
-                Rectangle upScreenRect = TRect.sRects[49];
-                Rectangle downScreenRect = TRect.sRects[50];
+                Rectangle upScreenRect = TRect.sRects[(int)TRect.TRectType.UpArrow];
+                Rectangle downScreenRect = TRect.sRects[(int)TRect.TRectType.DownArrow];
 
                 Rectangle destRect = mChoosingRoleButton.DestRect;
 
@@ -199,23 +199,23 @@ namespace ObneBex.Game
             frameBottomRect = new Rectangle();
 
             //Draw middle looping frame background.
-            mSpriteBatch.Draw(mInterfaceTexture, frameBottomRect, TRect.sRects[64], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, frameBottomRect, TRect.sRects[(int)TRect.TRectType.FrameCenter], Color.White);
 
             //Draw four corner frames.
-            Rectangle cornerFrame = TRect.sRects[60];
+            Rectangle cornerFrame = TRect.sRects[(int)TRect.TRectType.FrameLeftTop];
             Color frameColor = Color.White;
             cornerFrame.X = frameBottomRect.X - cornerFrame.Width;
             cornerFrame.Y = frameBottomRect.Y - cornerFrame.Height;
-            mSpriteBatch.Draw(mInterfaceTexture, cornerFrame, TRect.sRects[60], frameColor);
+            mSpriteBatch.Draw(mInterfaceTexture, cornerFrame, TRect.sRects[(int)TRect.TRectType.FrameLeftTop], frameColor);
 
             cornerFrame.X = frameBottomRect.Right;
-            mSpriteBatch.Draw(mInterfaceTexture, cornerFrame, TRect.sRects[62], frameColor);
+            mSpriteBatch.Draw(mInterfaceTexture, cornerFrame, TRect.sRects[(int)TRect.TRectType.FrameRightTop], frameColor);
 
             cornerFrame.Y = frameBottomRect.Bottom;
-            mSpriteBatch.Draw(mInterfaceTexture, cornerFrame, TRect.sRects[68], frameColor);
+            mSpriteBatch.Draw(mInterfaceTexture, cornerFrame, TRect.sRects[(int)TRect.TRectType.FrameRightBottom], frameColor);
 
             cornerFrame.X = frameBottomRect.X - cornerFrame.Width;
-            mSpriteBatch.Draw(mInterfaceTexture, cornerFrame, TRect.sRects[66], frameColor);
+            mSpriteBatch.Draw(mInterfaceTexture, cornerFrame, TRect.sRects[(int)TRect.TRectType.FrameLeftBottom], frameColor);
 
             //Draw four sides' frames.
             Color sideColor = Color.White;
@@ -223,19 +223,19 @@ namespace ObneBex.Game
                 frameBottomRect.X, frameBottomRect.Y - cornerFrame.Height,
                 frameBottomRect.Width, cornerFrame.Height);
 
-            mSpriteBatch.Draw(mInterfaceTexture, sideRect, TRect.sRects[61], sideColor);
+            mSpriteBatch.Draw(mInterfaceTexture, sideRect, TRect.sRects[(int)TRect.TRectType.FrameTop], sideColor);
 
             sideRect.Y = frameBottomRect.Bottom;
-            mSpriteBatch.Draw(mInterfaceTexture, sideRect, TRect.sRects[67], sideColor);
+            mSpriteBatch.Draw(mInterfaceTexture, sideRect, TRect.sRects[(int)TRect.TRectType.FrameBottom], sideColor);
 
             sideRect = new Rectangle(
                 frameBottomRect.X - cornerFrame.Width, frameBottomRect.Y,
                 cornerFrame.Width, frameBottomRect.Height);
 
-            mSpriteBatch.Draw(mInterfaceTexture, sideRect, TRect.sRects[63], sideColor);
+            mSpriteBatch.Draw(mInterfaceTexture, sideRect, TRect.sRects[(int)TRect.TRectType.FrameLeft], sideColor);
 
             sideRect.X = frameBottomRect.Right;
-            mSpriteBatch.Draw(mInterfaceTexture, sideRect, TRect.sRects[65], sideColor);
+            mSpriteBatch.Draw(mInterfaceTexture, sideRect, TRect.sRects[(int)TRect.TRectType.FrameRight], sideColor);
         }
 
         bool HasNextSignal()
@@ -290,7 +290,7 @@ namespace ObneBex.Game
             mGuiManager.AddSkin("Texture/inGame_HD");
 
             // Every button uses the "Black" bound registered here.
-            mGuiManager.AddButtonBound("Black", new Rectangle[] { TRect.sRects[75] });
+            mGuiManager.AddButtonBound("Black", new Rectangle[] { TRect.sRects[(int)TRect.TRectType.Black] });
 
             mLefTops = new Vector2[3];
             mMainLayout = new TGUILayout(mGuiManager);
@@ -327,7 +327,7 @@ namespace ObneBex.Game
                 
                 if (i == 2)
                 {
-                    Rectangle size = TRect.sRects[25];
+                    Rectangle size = TRect.sRects[(int)TRect.TRectType.VS];
                     // Centres the versus icon half a button left of button 2's left edge, at about
                     // lineRootX+470, and vertically on the role row.
                     mLefTops[2] = new Vector2(button.DestRect.X - buttonSize.X / 2 - size.Width / 2,
@@ -436,9 +436,9 @@ namespace ObneBex.Game
                         focusDestRect.Left, focusDestRect.Top - lineWidth,
                         focusDestRect.Width, lineWidth);
 
-                    mSpriteBatch.Draw(mInterfaceTexture, lineRect, TRect.sRects[76], lineColor);
+                    mSpriteBatch.Draw(mInterfaceTexture, lineRect, TRect.sRects[(int)TRect.TRectType.White], lineColor);
                     lineRect.Y = focusDestRect.Bottom;
-                    mSpriteBatch.Draw(mInterfaceTexture, lineRect, TRect.sRects[76], lineColor);
+                    mSpriteBatch.Draw(mInterfaceTexture, lineRect, TRect.sRects[(int)TRect.TRectType.White], lineColor);
                 }
             }
         }
