@@ -119,19 +119,19 @@ namespace ObneBex.Game
 			float timeCenterX = mGridRenderer.Bounds[(int)TRect.TRectType.Colon].Width / 2;
 			float timeColonWidth = mGridRenderer.Bounds[(int)TRect.TRectType.Zero].Width;
 			Rectangle timeRect = mGridRenderer.Bounds[(int)TRect.TRectType.Zero];
-			Rectangle levelRect = mGridRenderer.Bounds[(int)TRect.TRectType.Time];
+			Rectangle timeLabelRect = mGridRenderer.Bounds[(int)TRect.TRectType.Time];
 			mTimeLeftTop = new Vector2[]
 			{
-				new Vector2( center.X - levelRect.Width / 2, center.Y ),									// Level:
+				new Vector2( center.X - timeLabelRect.Width / 2, center.Y ),									// Time:
 				new Vector2( center.X - timeCenterX - timeColonWidth + 5, center.Y + timeRect.Height ),		// 0
 				new Vector2( center.X - timeCenterX, center.Y + timeRect.Height ),							// :
 				new Vector2( center.X + 5, center.Y + timeRect.Height ),									// 0
 				new Vector2( center.X + 25, center.Y + timeRect.Height )									// 0
 			};
-			Rectangle levelNumberRect = mGridRenderer.Bounds[(int)TRect.TRectType.Level];
+			Rectangle levelLabelRect = mGridRenderer.Bounds[(int)TRect.TRectType.Level];
 			mLevelLeftTop = new Vector2[]
 			{
-				new Vector2( center.X - levelNumberRect.Width / 2, center.Y - levelNumberRect.Height - timeRect.Height ),
+				new Vector2( center.X - levelLabelRect.Width / 2, center.Y - levelLabelRect.Height - timeRect.Height ),
 				new Vector2( center.X - timeRect.Width / 2, center.Y - timeRect.Height )
 			};
 
@@ -407,13 +407,13 @@ namespace ObneBex.Game
 		private void BlendBackground( float dt )
 		{
 			mCurrentBackgroundRatio += dt;
-			if( mCurrentBackgroundRatio > mBackgrondRatio || HasNextSignal() )
+			if( mCurrentBackgroundRatio > mBackgroundRatio || HasNextSignal() )
 			{
-				mCurrentBackgroundRatio = mBackgrondRatio;
+				mCurrentBackgroundRatio = mBackgroundRatio;
 				mResultState = TResultState.FlyWords;
 			}
 		}
-		private float mBackgrondRatio = 0.7f;
+		private float mBackgroundRatio = 0.7f;
 
 		/// <summary>
 		/// Blending Messages.
