@@ -340,7 +340,7 @@ namespace ObneBex.Game
             int aPadding = 5;
 
             Rectangle aRectClockwise = TRect.sRects[(int)TRect.TRectType.AButton];
-            Rectangle aRectExpand = TRect.sRects[(int)TRect.TRectType.RB];
+            Rectangle aRectChangeTarget = TRect.sRects[(int)TRect.TRectType.RB];
 
             // Box size: width is 2*550 + 2*5 = 1110 and height is 5*30 + 6*5 = 180, so it covers
             // the title and three rows of two controls.
@@ -373,9 +373,9 @@ namespace ObneBex.Game
 
             aLeftPoint.Y += aExtend.Y + aPadding;
             mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X - aExtend.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.RB], Color.White);
-            mSpriteBatch.DrawString(mFont, "Change Target", new Vector2(aLeftPoint.X - aExtend.X + aRectExpand.Width, aLeftPoint.Y), Color.White);            
+            mSpriteBatch.DrawString(mFont, "Change Target", new Vector2(aLeftPoint.X - aExtend.X + aRectChangeTarget.Width, aLeftPoint.Y), Color.White);            
             mSpriteBatch.Draw(mInterfaceTexture, new Vector2(aLeftPoint.X, aLeftPoint.Y - aPadding), TRect.sRects[(int)TRect.TRectType.LB], Color.White);
-            mSpriteBatch.DrawString(mFont, "Change Target", new Vector2(aLeftPoint.X + aRectExpand.Width, aLeftPoint.Y), Color.White);
+            mSpriteBatch.DrawString(mFont, "Change Target", new Vector2(aLeftPoint.X + aRectChangeTarget.Width, aLeftPoint.Y), Color.White);
 
         }
 
@@ -414,7 +414,7 @@ namespace ObneBex.Game
             aLeftTop.Y += (aExtend.Y + aPadding);
             aButton = new TButton(mGuiManager, "Black", new Rectangle(aLeftTop.X, aLeftTop.Y, aExtend.X, aExtend.Y), 1, "Disable Music");
             aButtonGroup.AddButton(aButton);
-            aButton.PressEvent += TooglePlayMusic;
+            aButton.PressEvent += TogglePlayMusic;
             mToggleMusicButton = aButton;
 
             // The label reflects the current setting, since music may already be off when the
@@ -478,7 +478,7 @@ namespace ObneBex.Game
         /// Turning music on restarts this battle's track. The label always describes the action the
         /// next press will take.
         /// </summary>
-        protected void TooglePlayMusic(TButton button, PlayerIndex playerIndex)
+        protected void TogglePlayMusic(TButton button, PlayerIndex playerIndex)
         {
             TBaseGame aBaseGame = BaseGame;
 
@@ -585,7 +585,7 @@ namespace ObneBex.Game
             mParticleEmitters.Add(aEmitter);
             mGemParticleSystem.AddEmitter(aEmitter);
 
-            // config aOverflowEmitter
+            // config mOverflowEmitter
             mOverflowEmitter = new TParticleEmitter(aEmitter);
             mGemParticleSystem.AddEmitter(mOverflowEmitter);
             mOverflowEmitter.EmitMode = TEmitMode.PointMode;
