@@ -618,9 +618,9 @@ namespace ObneBex.Game
             }
 
             // Setup World particle
-            TParticleEmitter[] aWorldParticleEmitter = new TParticleEmitter[4];
+            TParticleEmitter[] aWorldParticleEmitter = new TParticleEmitter[(int)TWorld.TEmitterType.TypeCount];
             TParticleEmitter aWorldEmitter = new TParticleEmitter(aEmitter);
-            aWorldParticleEmitter[0] = aWorldEmitter;
+            aWorldParticleEmitter[(int)TWorld.TEmitterType.LvUp] = aWorldEmitter;
             mGemParticleSystem.AddEmitter(aWorldEmitter);
             aWorldEmitter.EmitMode = TEmitMode.RingSpreadMode;
             aWorldEmitter.Radius1 = 0.1f;
@@ -634,7 +634,7 @@ namespace ObneBex.Game
             aWorldEmitter.EndColor = Color.Orange;
 
             aWorldEmitter = new TParticleEmitter(aWorldEmitter);
-            aWorldParticleEmitter[1] = aWorldEmitter;
+            aWorldParticleEmitter[(int)TWorld.TEmitterType.CastMagic] = aWorldEmitter;
             mGemParticleSystem.AddEmitter(aWorldEmitter);
             aWorldEmitter.EmitMode = TEmitMode.RingSpreadMode;
             aWorldEmitter.Radius1 = 0.1f;
@@ -648,14 +648,14 @@ namespace ObneBex.Game
             aWorldEmitter.EndColor = Color.Turquoise;
 
             aWorldEmitter = new TParticleEmitter(mOverflowEmitter);
-            aWorldParticleEmitter[2] = aWorldEmitter;
+            aWorldParticleEmitter[(int)TWorld.TEmitterType.Seal] = aWorldEmitter;
             mGemParticleSystem.AddEmitter(aWorldEmitter);
             aWorldEmitter.EmitCount = 6;
             aWorldEmitter.StartColor = Color.Blue;
             aWorldEmitter.EndColor = Color.DarkBlue;
             
             aWorldEmitter = new TParticleEmitter(mOverflowEmitter);
-            aWorldParticleEmitter[3] = aWorldEmitter;
+            aWorldParticleEmitter[(int)TWorld.TEmitterType.DeSeal] = aWorldEmitter;
             mGemParticleSystem.AddEmitter(aWorldEmitter);
             aWorldEmitter.EmitCount = 6;
             aWorldEmitter.Velocity1 = -mOverflowEmitter.Velocity1;

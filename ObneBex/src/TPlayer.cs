@@ -219,9 +219,9 @@ namespace ObneBex.Game
             float v = speedRatio * dt;
             // Emitter slots used here: 1 is the spell trail, 2 is the seal impact on a rival and 3
             // is the unseal impact on this player's grid. Slot 0 is used for level-ups in AddMana.
-            TParticleEmitter spellEmitter = mWorld.ParticleEmitters[1];
-            TParticleEmitter manaLivelEmitter = mWorld.ParticleEmitters[2]; 
-            TParticleEmitter lifeLevelEmitter = mWorld.ParticleEmitters[3]; 
+            TParticleEmitter spellEmitter = mWorld.ParticleEmitters[(int)TWorld.TEmitterType.CastMagic];
+            TParticleEmitter sealEmitter = mWorld.ParticleEmitters[(int)TWorld.TEmitterType.Seal]; 
+            TParticleEmitter deSealEmitter = mWorld.ParticleEmitters[(int)TWorld.TEmitterType.DeSeal]; 
 
             // The index only advances when a spell is kept, so removing an entry does not skip the
             // spell that slides into slot i.
@@ -236,7 +236,7 @@ namespace ObneBex.Game
                     {
                         // Y is negated for the particle system, whose 2D projection runs from
                         // -height at the bottom to 0 at the top.
-                        manaLivelEmitter.AddEmitPoint(new Vector3(mSpellTargetPositions[i].X, -mSpellTargetPositions[i].Y, 0));
+                        sealEmitter.AddEmitPoint(new Vector3(mSpellTargetPositions[i].X, -mSpellTargetPositions[i].Y, 0));
                         // Each spell seals one row on the rival, and Seal may mark that player
                         // dead.
                         mSpellTargetPlayers[i].Seal(1);
@@ -244,7 +244,7 @@ namespace ObneBex.Game
                     }
                     else
                     {
-                        lifeLevelEmitter.AddEmitPoint(new Vector3(mSpellTargetPositions[i].X, -mSpellTargetPositions[i].Y, 0));
+                        deSealEmitter.AddEmitPoint(new Vector3(mSpellTargetPositions[i].X, -mSpellTargetPositions[i].Y, 0));
                         // A self-targeted spell removes one sealed row from this player's own
                         // grid.
                         mGrid.AddSealedLevel(-1);                        
@@ -347,7 +347,7 @@ namespace ObneBex.Game
                     mMana = sManaToLevelUp[mManaLevel - 1];
                 }
 
-                mWorld.ParticleEmitters[0].AddEmitPoint(new Vector3(mLevelCenter.X, -mLevelCenter.Y, 0));
+                mWorld.ParticleEmitters[(int)TWorld.TEmitterType.LvUp].AddEmitPoint(new Vector3(mLevelCenter.X, -mLevelCenter.Y, 0));
 
                 TAudioManager.PlayCue2D("Se_9");
             }   // End while
