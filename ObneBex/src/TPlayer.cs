@@ -129,9 +129,9 @@ namespace ObneBex.Game
             Grid = new TGemGrid();
         }
 
-        public TPlayer(TMessenger mesenger)
+        public TPlayer(TMessenger messenger)
         {
-            mMessenger = mesenger;
+            mMessenger = messenger;
             Grid = new TGemGrid();
         }
 
