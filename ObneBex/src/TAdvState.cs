@@ -29,7 +29,7 @@ namespace ObneBex.Game
 
         static int[] sTargetComboCount = new int[] { 20, 20, 0, 30, 0, 50, 80 };
         /// <summary>
-        /// A zero entry switches that goal off. IsAllConditionsFullfill and DrawGoal skip any
+        /// A zero entry switches that goal off. IsAllConditionsFulfilled and DrawGoal skip any
         /// target that is not positive.
         /// </summary>
         static int[] sTargetComboMax = new int[] { 0, 0, 4, 0, 5, 5, 6 };
@@ -79,7 +79,7 @@ namespace ObneBex.Game
         int mTargetComboMax;
         double mTargetScore;
         int mTargetGemCount;
-        Rectangle mInstrctionBound;
+        Rectangle mInstructionBound;
         #endregion
 
         #region save
@@ -100,7 +100,7 @@ namespace ObneBex.Game
         /// Set by ReturnToMap. Update then calls ProcessExit every frame until a storage device
         /// exists and the save is written.
         /// </summary>
-        bool mIsExciting;
+        bool mIsExiting;
         /// <summary>
         /// Makes sure the save and the switch to the map happen once, even though ProcessExit keeps
         /// being called.
@@ -137,7 +137,7 @@ namespace ObneBex.Game
             int shiftRight = 55;
             // mPlayer must already be set here, so this relies on the base OnEnter having called
             // SetupPlayers.
-            mInstrctionBound = new Rectangle((int)screenLeftTop.X + 20, mPlayer.Grid.MiddleTop.Y, 300, 300);
+            mInstructionBound = new Rectangle((int)screenLeftTop.X + 20, mPlayer.Grid.MiddleTop.Y, 300, 300);
             // time
             Rectangle clockRect = TRect.sRects[(int)TRect.TRectType.Time];
             // mTimeLeftTop holds the "Time" label, minutes, colon, tens-of-seconds digit and units
@@ -205,7 +205,7 @@ namespace ObneBex.Game
             {
                 // Only a clear is caught here. A timeout or loss comes from the base state through
                 // mIsGameEnded or IsTeamLose.
-                if (IsAllConditionsFullfill())
+                if (IsAllConditionsFulfilled())
                 {
                     mIsGameEnded = true;
                     // Ranking and writing the high-score data happen on the same frame the goals
@@ -254,7 +254,7 @@ namespace ObneBex.Game
                     ProcessGuiSound();
                 }
             }
-            if (mIsExciting)
+            if (mIsExiting)
             {
                 ProcessExit();
             }
@@ -402,14 +402,14 @@ namespace ObneBex.Game
         private void DrawGoal()
         {
             int spacing = 10;
-            int lineSpaing = 30;
-            Vector2 leftTop = new Vector2(mInstrctionBound.X, mViewport.Height / 2 - 100);
-            Point nextLeftTop = new Point(mInstrctionBound.X, mInstrctionBound.Y);
+            int lineSpacing = 30;
+            Vector2 leftTop = new Vector2(mInstructionBound.X, mViewport.Height / 2 - 100);
+            Point nextLeftTop = new Point(mInstructionBound.X, mInstructionBound.Y);
 
             // instruction
             mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.Goal], Color.White);
-            nextLeftTop.Y += lineSpaing + spacing * 2;
-            leftTop.Y += lineSpaing + spacing * 2;
+            nextLeftTop.Y += lineSpacing + spacing * 2;
+            leftTop.Y += lineSpacing + spacing * 2;
             if (mTargetComboCount > 0)
             {
                 // combo no string
@@ -420,7 +420,7 @@ namespace ObneBex.Game
                 leftX += TRect.sRects[(int)TRect.TRectType.Colon].Width + spacing * 2;
                 // combo count no/target count count
                 DrawFraction(mPlayer.Grid.TotalComboCount, mTargetComboCount, new Vector2(leftX, leftTop.Y));
-                leftTop.Y += lineSpaing;
+                leftTop.Y += lineSpacing;
             }
             if (mTargetComboMax > 0)
             {
@@ -432,14 +432,14 @@ namespace ObneBex.Game
                 leftX += TRect.sRects[(int)TRect.TRectType.Colon].Width + spacing * 2;
                 // combo count no/target count count
                 DrawFraction(mPlayer.Grid.MaxComboCount, mTargetComboMax, new Vector2(leftX, leftTop.Y));
-                leftTop.Y += lineSpaing;
+                leftTop.Y += lineSpacing;
             }
             if (mTargetScore > 0)
             {
                 // score string
                 mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.Score], Color.White);
                 DrawFraction((int)mPlayer.Score, (int)mTargetScore, new Vector2(leftTop.X + TRect.sRects[(int)TRect.TRectType.Score].Width + spacing * 2, leftTop.Y));
-                leftTop.Y += lineSpaing;
+                leftTop.Y += lineSpacing;
             }
             if (mTargetGemCount > 0)
             {
@@ -447,10 +447,10 @@ namespace ObneBex.Game
                 mSpriteBatch.Draw(mInterfaceTexture, leftTop, TRect.sRects[(int)TRect.TRectType.Gems], Color.White);
                 // Moves up half a line so the per-gem rows, each one gem height apart starting at
                 // i=1, begin next to the Gem label.
-                leftTop.Y -= lineSpaing / 2;
+                leftTop.Y -= lineSpacing / 2;
                 float[] gemsCount = mPlayer.Grid.GemsCount;
                 List<Rectangle> gemRect = mGridRenderer.GemBounds;
-                // Index 0 of the gem types is skipped, the same as in IsAllConditionsFullfill.
+                // Index 0 of the gem types is skipped, the same as in IsAllConditionsFulfilled.
                 for (int i = 1; i < (int)TGemType.GemTypeCount; ++i)
                 {
                     mSpriteBatch.Draw(mInterfaceTexture, 
@@ -458,7 +458,7 @@ namespace ObneBex.Game
                         gemRect[i], Color.White);
                     DrawFraction((int)gemsCount[i], mTargetGemCount, new Vector2(leftTop.X + 50, leftTop.Y + i * (gemRect[1].Height)));
                 }
-                leftTop.Y += lineSpaing + spacing;
+                leftTop.Y += lineSpacing + spacing;
             }
         }
 
@@ -526,8 +526,8 @@ namespace ObneBex.Game
         {
             // The End altar gets the longest of the three time limits for its level. At level 4
             // that is max(8, 10, 10) = 10 minutes.
-            int maxSec = Math.Max((int)sGemTimeLimit[mCurrentLevel], Math.Max((int)sScoreTimeLimit[mCurrentLevel], (int)sComboTimeLimit[mCurrentLevel]));
-            mTimeRemain = new TimeSpan(0, maxSec, 0);
+            int maxMinutes = Math.Max((int)sGemTimeLimit[mCurrentLevel], Math.Max((int)sScoreTimeLimit[mCurrentLevel], (int)sComboTimeLimit[mCurrentLevel]));
+            mTimeRemain = new TimeSpan(0, maxMinutes, 0);
             mMaxTime = mTimeRemain;
 
             mTargetComboCount = (int)sTargetComboCount[mCurrentLevel];
@@ -540,7 +540,7 @@ namespace ObneBex.Game
         /// True only when every enabled goal is met. With every target at zero, it returns true on
         /// the first check.
         /// </summary>
-        private bool IsAllConditionsFullfill()
+        private bool IsAllConditionsFulfilled()
         {
             if (mTargetComboCount > 0)
             {
@@ -752,7 +752,7 @@ namespace ObneBex.Game
 
         private void ReturnToMap(TButton button, PlayerIndex playerIndex)
         {
-            mIsExciting = true;
+            mIsExiting = true;
         }
     }
 }
