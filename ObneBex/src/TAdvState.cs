@@ -504,21 +504,21 @@ namespace ObneBex.Game
 
         private void SetupCombo()
         {         
-            mTargetComboCount = (int)sTargetComboCount[mCurrentLevel];
-            mTargetComboMax = (int)sTargetComboMax[mCurrentLevel];
-            mTimeRemain = new TimeSpan(0, (int)sComboTimeLimit[mCurrentLevel], 0);
+            mTargetComboCount = sTargetComboCount[mCurrentLevel];
+            mTargetComboMax = sTargetComboMax[mCurrentLevel];
+            mTimeRemain = new TimeSpan(0, sComboTimeLimit[mCurrentLevel], 0);
             mMaxTime = mTimeRemain;
         }
         private void SetupScore()
         {
             mTargetScore = sTargetScore[mCurrentLevel];
-            mTimeRemain = new TimeSpan(0, (int)sScoreTimeLimit[mCurrentLevel], 0);
+            mTimeRemain = new TimeSpan(0, sScoreTimeLimit[mCurrentLevel], 0);
             mMaxTime = mTimeRemain;
         }
         private void SetupGems()
         {
-            mTargetGemCount = (int)sTargetGemCount[mCurrentLevel];
-            mTimeRemain = new TimeSpan(0, (int)sGemTimeLimit[mCurrentLevel], 0);
+            mTargetGemCount = sTargetGemCount[mCurrentLevel];
+            mTimeRemain = new TimeSpan(0, sGemTimeLimit[mCurrentLevel], 0);
             mMaxTime = mTimeRemain;
         }
 
@@ -526,14 +526,14 @@ namespace ObneBex.Game
         {
             // The End altar gets the longest of the three time limits for its level. At level 4
             // that is max(8, 10, 10) = 10 minutes.
-            int maxMinutes = Math.Max((int)sGemTimeLimit[mCurrentLevel], Math.Max((int)sScoreTimeLimit[mCurrentLevel], (int)sComboTimeLimit[mCurrentLevel]));
+            int maxMinutes = Math.Max(sGemTimeLimit[mCurrentLevel], Math.Max(sScoreTimeLimit[mCurrentLevel], sComboTimeLimit[mCurrentLevel]));
             mTimeRemain = new TimeSpan(0, maxMinutes, 0);
             mMaxTime = mTimeRemain;
 
-            mTargetComboCount = (int)sTargetComboCount[mCurrentLevel];
-            mTargetComboMax = (int)sTargetComboMax[mCurrentLevel];
+            mTargetComboCount = sTargetComboCount[mCurrentLevel];
+            mTargetComboMax = sTargetComboMax[mCurrentLevel];
             mTargetScore = sTargetScore[mCurrentLevel];
-            mTargetGemCount = (int)sTargetGemCount[mCurrentLevel];
+            mTargetGemCount = sTargetGemCount[mCurrentLevel];
         }
 
         /// <summary>
