@@ -279,7 +279,7 @@ namespace ObneBex.Game {
 
             // Digits are drawn from the last one leftward, so leftTop marks the position of the
             // units digit, not the left edge.
-            for (int i = (int)(text.Length - 1); i >= 0; --i) {
+            for (int i = text.Length - 1; i >= 0; --i) {
                 Vector2 offset = new Vector2((text.Length - 1 - i) * width, 0);
                 DrawSingleDigitNumber(Int32.Parse(text.Substring(i, 1)), leftTop - offset);
             }

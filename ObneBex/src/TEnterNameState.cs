@@ -201,7 +201,7 @@ namespace ObneBex.Game
         {
             // These locals hide the fields of the same name; this center comes from integer
             // division of the viewport size.
-            Point mCenter = new Point((int)mViewport.Width / 2, (int)mViewport.Height / 2);
+            Point mCenter = new Point(mViewport.Width / 2, mViewport.Height / 2);
             Rectangle mDestRect = new Rectangle(mCenter.X - (int)mCurrentSize.X / 2,
                 (int)mMargin.Y * 3, (int)mCurrentSize.X, (int)mCurrentSize.Y);
 

@@ -249,7 +249,7 @@ namespace ObneBex.Game
             }
 
             //Keyboard next.
-            if (!inputManager.CurrentGamePadStates[(int)0].IsConnected)
+            if (!inputManager.CurrentGamePadStates[0].IsConnected)
             {
                 if (inputManager.HasKeyPressed(Keys.Z) ||
                     inputManager.HasKeyPressed(Keys.Enter))
@@ -272,7 +272,7 @@ namespace ObneBex.Game
             }
 
             //The same as back button.
-            if (!inputManager.CurrentGamePadStates[(int)0].IsConnected)
+            if (!inputManager.CurrentGamePadStates[0].IsConnected)
             {
                 if (inputManager.HasKeyPressed(Keys.Escape))
                     return true;
@@ -547,7 +547,7 @@ namespace ObneBex.Game
         bool IsConnected(ref GamePadState[] gamePadStates, TPlayer.TRole role)
         {
             // Values past the pad array are non-pad roles and are treated as always available.
-            if ((int)role >= (int)gamePadStates.Length)
+            if ((int)role >= gamePadStates.Length)
                 return true;
 
             return gamePadStates[(int)role].IsConnected;
