@@ -119,13 +119,13 @@ namespace ObneBex.Game
 		public void AddComboMessage(Vector2 targetLeftTop, int comboCount)
 		{
 			Vector2 current = targetLeftTop;
-			int height = TRect.sRects[(int)0].Height;
+			int height = TRect.sRects[(int)TRect.TRectType.Zero].Height;
 			current.Y = -100 - height;
 			AddNumberMessage(current, new Vector2(targetLeftTop.X, targetLeftTop.Y - height), comboCount);
 			
 			int length = comboCount.ToString().Length;
 			height = TRect.sRects[(int)TRect.TRectType.Combo].Height;
-			int offset = length * TRect.sRects[(int)0].Width;
+			int offset = length * TRect.sRects[(int)TRect.TRectType.Zero].Width;
 			current.Y = -100 - height;
 			current.X += offset;
 			AddMessage(current, new Vector2(targetLeftTop.X + offset, targetLeftTop.Y - height), TRect.TRectType.Combo);
