@@ -151,7 +151,7 @@ namespace ObneBex.Game
             bool isEnteringName = mState == TState.EnterName;
             if (mState == TState.BlendBackground)
             {
-                BlendBackgruond(dt);
+                BlendBackground(dt);
             }
 
             mTotalTime += dt;
@@ -367,7 +367,7 @@ namespace ObneBex.Game
             }
         }
 
-        private void BlendBackgruond(float dt)
+        private void BlendBackground(float dt)
         {
             // The panel grows 800 pixels per second on each axis, so the shorter axis reaches its
             // size first. For example, at 60 frames per second it grows about 13.3 pixels per

@@ -91,7 +91,7 @@ namespace ObneBex.Game
             // Same order as TState; Update dispatches through this by (int)mState.
             mUpdateFunctions = new TUpdateFunction[] 
             { 
-                BlendBackgruond, 
+                BlendBackground, 
                 ShowScores,
                 BlendEnd,
             };
@@ -279,9 +279,9 @@ namespace ObneBex.Game
         #endregion
 
         #region State Function
-        #region State BlendBackgruond
+        #region State BlendBackground
 
-        private void BlendBackgruond(float dt)
+        private void BlendBackground(float dt)
         {
             // Grows 800 px per second on both axes, clamped so the target is met exactly and the
             // equality test below can succeed.
