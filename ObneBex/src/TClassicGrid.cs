@@ -516,17 +516,17 @@ namespace ObneBex.Game
                                 {
                                     Point iTargetPoint = new Point(point.X, y);
 
-                                    bool hasCombiledPoint = false;
+                                    bool hasCombinedPoint = false;
                                     for (int k = 0; k < mCombinations.Count; ++k)
                                     {
                                         if (mCombinations[k].Count >= sMinNumberToEliminate &&
                                             mCombinations[k].Contains(iTargetPoint))
                                         {
-                                            hasCombiledPoint = true;
+                                            hasCombinedPoint = true;
                                             break;
                                         }
                                     }
-                                    if (!hasCombiledPoint)
+                                    if (!hasCombinedPoint)
                                     {
                                         // The cell is emptied before the copy is queued, so the
                                         // gem is not counted twice.
