@@ -83,7 +83,7 @@ namespace ObneBex.Game
 			}
 
 			// A group whose Gems[2] is None has only two gems, so a single swap orders them. The
-			// sort also has to put higher gems first, because numChoken counts only the gems
+			// sort also has to put higher gems first, because numAboveInColumn counts only the gems
 			// placed before the current one.
 			if ( mSortedFallingGemGroup.Gems[ 2 ].GemType == TGemType.None )
 			{
@@ -135,21 +135,21 @@ namespace ObneBex.Game
 				// 移動先の候補を算出する.
 				//-----------------------------------
 
-				int numChoken = 0;
+				int numAboveInColumn = 0;
 				for ( int j = 0; j < i; j++ )
 				{
 					if ( mSortedFallingGemGroup.Gems[ j ].mPoint.X == gem.mPoint.X )
 					{
-						numChoken++;
+						numAboveInColumn++;
 					}
 				}
 
 				// The landing row is the first free row above both the sealed level and the
-				// column's stack. numChoken lifts each gem by one row for every higher gem already
+				// column's stack. numAboveInColumn lifts each gem by one row for every higher gem already
 				// sorted into the same column. Example: with mSealedLevel 2 and mMaxGemHeight 5,
 				// the top gem targets row 5 and the one below it targets row 6.
 				int maxHeight = Math.Max( mSealedLevel + 1, mColumns[ gem.mPoint.X ].mMaxGemHeight );
-				Point targetPoint = new Point( gem.mPoint.X, maxHeight + numChoken );
+				Point targetPoint = new Point( gem.mPoint.X, maxHeight + numAboveInColumn );
 
 				// A target at or above mRowCount is skipped. In that case TargetPoints[i] keeps
 				// its value from the previous frame.
