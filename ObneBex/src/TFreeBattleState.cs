@@ -60,7 +60,7 @@ namespace ObneBex.Game
 
             Vector2 center = new Vector2((vp.Width * 0.5f), vp.Height * 0.25f);
 
-            Rectangle untiRect = TRect.sRects[(int)TRect.TRectType.Zero];
+            Rectangle digitRect = TRect.sRects[(int)TRect.TRectType.Zero];
 
             float colonOffset = TRect.sRects[(int)TRect.TRectType.Colon].Width / 2;
             float numberWidth = TRect.sRects[(int)TRect.TRectType.Zero].Width;
@@ -78,11 +78,11 @@ namespace ObneBex.Game
                                             new Vector2(center.X + 0f, center.Y + numberRect.Height),
                                             new Vector2(center.X + numberWidth - 3f, center.Y + numberRect.Height)};
 
-            Rectangle scoreRect = TRect.sRects[(int)TRect.TRectType.Level];
+            Rectangle levelRect = TRect.sRects[(int)TRect.TRectType.Level];
             // The player level label sits centred above a single digit, and both are placed above
             // the screen-centre point.
-            mLevelLeftTop = new Vector2[2] {new Vector2(center.X - scoreRect.Width/2, center.Y - scoreRect.Height - untiRect.Height),
-                                            new Vector2(center.X - untiRect.Width / 2, center.Y - untiRect.Height)};
+            mLevelLeftTop = new Vector2[2] {new Vector2(center.X - levelRect.Width/2, center.Y - levelRect.Height - digitRect.Height),
+                                            new Vector2(center.X - digitRect.Width / 2, center.Y - digitRect.Height)};
 
             mDisplayEndStringLeftTop = new Vector2(center.X + 60f, fontHeight + 200);
 
