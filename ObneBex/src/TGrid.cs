@@ -98,7 +98,7 @@ namespace ObneBex.Game
 		}
 		#endregion
 		
-		#region Udpate
+		#region Update
 		public virtual void Update(float dt)
 		{
 			for (int i = 0; i < mColumnCount; i++)
@@ -360,8 +360,8 @@ namespace ObneBex.Game
 		private void UpdatePositions()
 		{
 			int backgroundWidth = mColumnCount * sGemExtent * 2;
-			int backgroundHeigth = mValidRowCount * sGemExtent * 2;
-			mBounds = new Rectangle(mLeftBottom.X, mLeftBottom.Y - backgroundHeigth, backgroundWidth, backgroundHeigth);
+			int backgroundHeight = mValidRowCount * sGemExtent * 2;
+			mBounds = new Rectangle(mLeftBottom.X, mLeftBottom.Y - backgroundHeight, backgroundWidth, backgroundHeight);
 			mMiddleTop = new Point(mLeftBottom.X + backgroundWidth / 2, mBounds.Top);
 			// The spawn cell is the first row above the valid area, in the left of the two middle
 			// columns, e.g. column 2 of 6.
