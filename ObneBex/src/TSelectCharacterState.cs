@@ -53,7 +53,7 @@ namespace ObneBex.Game
 
         private Texture2D mLeatherBackground;
         private Vector2 mMiddleLineCenter;
-        private Rectangle mLeatherBackgoundDestRect;
+        private Rectangle mLeatherBackgroundDestRect;
 
         private List<TDrawTarget> mDrawTargets = new List<TDrawTarget>();
 
@@ -70,12 +70,12 @@ namespace ObneBex.Game
             /// Center is the texture midpoint in integer pixels, so odd sizes round down; it is
             /// used as the rotation origin so signs spin in place.
             /// </summary>
-            public TMagicSign(Texture2D texture, Vector2 position, float angularVelocity, float roatation, float scale)
+            public TMagicSign(Texture2D texture, Vector2 position, float angularVelocity, float rotation, float scale)
             {
                 Texture = texture;
                 Position = position;
                 AngularVelocity = angularVelocity;
-                Rotation = roatation;
+                Rotation = rotation;
                 Scale = scale;
                 Center = new Vector2(texture.Width / 2, texture.Height / 2);
             }
@@ -87,7 +87,7 @@ namespace ObneBex.Game
         {
         }
 
-        private Rectangle[] mCharacterBackgoundBounds;
+        private Rectangle[] mCharacterBackgroundBounds;
         private Rectangle[] mCharacterNameBounds;
 
         public override void OnEnter(TGameStateManager gameStateManager)
@@ -112,7 +112,7 @@ namespace ObneBex.Game
 
             // Four slots each; SetupBackground fills indices 0 to 3, so these must be created
             // before it runs.
-            mCharacterBackgoundBounds = new Rectangle[4];
+            mCharacterBackgroundBounds = new Rectangle[4];
             mCharacterNameBounds = new Rectangle[4];
 
             SetupBackground();
@@ -158,7 +158,7 @@ namespace ObneBex.Game
             } 
             // The panel is drawn after the signs and before the atlas pieces so the logo, headers
             // and divider sit on top of it.
-            mSpriteBatch.Draw(mLeatherBackground, mLeatherBackgoundDestRect,
+            mSpriteBatch.Draw(mLeatherBackground, mLeatherBackgroundDestRect,
                 Color.White);
 
             for (int i = 0; i < mDrawTargets.Count; i++)
@@ -205,7 +205,7 @@ namespace ObneBex.Game
 
             
             // The panel runs from the top of the screen down to the divider line.
-            mLeatherBackgoundDestRect = new Rectangle(0, 0, viewport.Width, (int)mMiddleLineCenter.Y);
+            mLeatherBackgroundDestRect = new Rectangle(0, 0, viewport.Width, (int)mMiddleLineCenter.Y);
 
             Rectangle srcRect = new Rectangle();
             Rectangle drawRect = new Rectangle();
@@ -259,21 +259,21 @@ namespace ObneBex.Game
 
             drawRect = new Rectangle(titleBounds.X + margin2, (int)mMiddleLineCenter.Y  + yMargin, srcRect.Width, srcRect.Height);
             mDrawTargets.Add(new TDrawTarget(srcRect, drawRect));
-            mCharacterBackgoundBounds[0] = drawRect;
+            mCharacterBackgroundBounds[0] = drawRect;
 
             drawRect.X += srcRect.Width + margin2;
             mDrawTargets.Add(new TDrawTarget(srcRect, drawRect));
-            mCharacterBackgoundBounds[1] = drawRect;
+            mCharacterBackgroundBounds[1] = drawRect;
 
             // The gap between the second and third portrait is doubled, so the pairs straddle the
             // screen centre.
             drawRect.X += srcRect.Width + margin2*2;
             mDrawTargets.Add(new TDrawTarget(srcRect, drawRect));
-            mCharacterBackgoundBounds[2] = drawRect;
+            mCharacterBackgroundBounds[2] = drawRect;
 
             drawRect.X += srcRect.Width + margin2;
             mDrawTargets.Add(new TDrawTarget(srcRect, drawRect));
-            mCharacterBackgoundBounds[3] = drawRect;
+            mCharacterBackgroundBounds[3] = drawRect;
             
             // Name plates are centred on each portrait's bottom edge: they start half their height
             // (23) above it.
@@ -285,20 +285,20 @@ namespace ObneBex.Game
             margin2 = (middleBetween - (srcRect.Width*2))/3;
             textBounds -= srcRect.Height/2;
 
-            drawRect = new Rectangle(mCharacterBackgoundBounds[0].Center.X - textCenterBounds, textBounds, srcRect.Width, srcRect.Height);
+            drawRect = new Rectangle(mCharacterBackgroundBounds[0].Center.X - textCenterBounds, textBounds, srcRect.Width, srcRect.Height);
             mDrawTargets.Add(new TDrawTarget(srcRect, drawRect));
             mCharacterNameBounds[0] = drawRect;
 
            
-            drawRect.X = mCharacterBackgoundBounds[1].Center.X - textCenterBounds;
+            drawRect.X = mCharacterBackgroundBounds[1].Center.X - textCenterBounds;
             mDrawTargets.Add(new TDrawTarget(srcRect, drawRect));
             mCharacterNameBounds[1] = drawRect;
 
-            drawRect.X = mCharacterBackgoundBounds[2].Center.X - textCenterBounds;
+            drawRect.X = mCharacterBackgroundBounds[2].Center.X - textCenterBounds;
             mDrawTargets.Add(new TDrawTarget(srcRect, drawRect));
             mCharacterNameBounds[2] = drawRect;
 
-            drawRect.X = mCharacterBackgoundBounds[3].Center.X - textCenterBounds;
+            drawRect.X = mCharacterBackgroundBounds[3].Center.X - textCenterBounds;
             mDrawTargets.Add(new TDrawTarget(srcRect, drawRect));
             mCharacterNameBounds[3] = drawRect;
 
