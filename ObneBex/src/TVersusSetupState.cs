@@ -132,23 +132,23 @@ namespace ObneBex.Game
             mSpriteBatch.Draw(mBackgroundTexture, bkgdRect, Color.White);
 
             mSpriteBatch.DrawString(mFont, "Battle Setup",
-                new Vector2(mCenter.X - 30, mLefTops[0].Y - 160), Color.White);
+                new Vector2(mCenter.X - 30, mLeftTops[0].Y - 160), Color.White);
 
             //Draw the left variables.
             StringBuilder strBuilder = new StringBuilder();
             strBuilder.Append("Versus Type: ");
 
-            mSpriteBatch.DrawString(mFont, strBuilder, new Vector2(mLefTops[0].X, mLefTops[0].Y - 100), Color.White);
+            mSpriteBatch.DrawString(mFont, strBuilder, new Vector2(mLeftTops[0].X, mLeftTops[0].Y - 100), Color.White);
             
             // Versus icon drawn in the gap between the two sides' role buttons.
-            mSpriteBatch.Draw(mInterfaceTexture, mLefTops[2], TRect.sRects[(int)TRect.TRectType.VS], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, mLeftTops[2], TRect.sRects[(int)TRect.TRectType.VS], Color.White);
 
-            mSpriteBatch.DrawString(mFont, "Time: ", mLefTops[0], Color.White);
+            mSpriteBatch.DrawString(mFont, "Time: ", mLeftTops[0], Color.White);
             // Time index 0 means no limit, so no minutes are shown.
             if (mTimeIndex == 0)
             {
                 mSpriteBatch.DrawString(mFont, "No Limit", 
-                    new Vector2(mLefTops[0].X + 250, mLefTops[0].Y), Color.White);
+                    new Vector2(mLeftTops[0].X + 250, mLeftTops[0].Y), Color.White);
             }
             else
             {
@@ -157,12 +157,12 @@ namespace ObneBex.Game
                 strBuilder2.Append(" minutes");
 
                 mSpriteBatch.DrawString(mFont, strBuilder2,
-                    new Vector2(mLefTops[0].X + 250, mLefTops[0].Y), Color.White);
+                    new Vector2(mLeftTops[0].X + 250, mLeftTops[0].Y), Color.White);
             }
 
-            mSpriteBatch.DrawString(mFont, "COM Level: ", mLefTops[1], Color.White);
+            mSpriteBatch.DrawString(mFont, "COM Level: ", mLeftTops[1], Color.White);
             mSpriteBatch.DrawString(mFont, ((TAIController.TLevel)mComIndex).ToString(),
-                new Vector2(mLefTops[1].X + 250, mLefTops[1].Y), Color.White);
+                new Vector2(mLeftTops[1].X + 250, mLeftTops[1].Y), Color.White);
 
             DrawFocusButton();
 
@@ -292,7 +292,7 @@ namespace ObneBex.Game
             // Every button uses the "Black" bound registered here.
             mGuiManager.AddButtonBound("Black", new Rectangle[] { TRect.sRects[(int)TRect.TRectType.Black] });
 
-            mLefTops = new Vector2[3];
+            mLeftTops = new Vector2[3];
             mMainLayout = new TGUILayout(mGuiManager);
             mGuiManager.GUILayout = mMainLayout;
 
@@ -330,7 +330,7 @@ namespace ObneBex.Game
                     Rectangle size = TRect.sRects[(int)TRect.TRectType.VS];
                     // Centres the versus icon half a button left of button 2's left edge, at about
                     // lineRootX+470, and vertically on the role row.
-                    mLefTops[2] = new Vector2(button.DestRect.X - buttonSize.X / 2 - size.Width / 2,
+                    mLeftTops[2] = new Vector2(button.DestRect.X - buttonSize.X / 2 - size.Width / 2,
                         topLeft.Y + buttonSize.Y / 2 - size.Height / 2);
                 }
             }
@@ -344,9 +344,9 @@ namespace ObneBex.Game
 
             int timesNum = sTimeLimit.Length;
             // The time row sits two row heights (2 × 60) below the role row. Its label goes one
-            // button height above it, in mLefTops[0].
+            // button height above it, in mLeftTops[0].
             Point topLeft2 = new Point(lineRootX, center.Y + (space + buttonSize.Y) * 2);
-            mLefTops[0] = new Vector2(topLeft2.X, topLeft2.Y - buttonSize.Y);
+            mLeftTops[0] = new Vector2(topLeft2.X, topLeft2.Y - buttonSize.Y);
 
             for (int i = 0; i < timesNum; ++i)
             {
@@ -384,7 +384,7 @@ namespace ObneBex.Game
             // value.
             int comNum = 3;
             Point topLeft3 = new Point(lineRootX, center.Y + (space + buttonSize.Y) * 4);
-            mLefTops[1] = new Vector2(topLeft3.X, topLeft3.Y - buttonSize.Y);
+            mLeftTops[1] = new Vector2(topLeft3.X, topLeft3.Y - buttonSize.Y);
 
             for (int i = 0; i < comNum; ++i)
             {
@@ -633,6 +633,6 @@ namespace ObneBex.Game
         /// [0] is the time label, [1] the COM label, and [2] the versus icon position. These are
         /// set in SetupGUI.
         /// </summary>
-        Vector2[] mLefTops;
+        Vector2[] mLeftTops;
     }
 }
