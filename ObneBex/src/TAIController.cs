@@ -42,7 +42,7 @@ namespace ObneBex.Game
         /// Indexed by TLevel; a skill fires only when a random draw exceeds this, so Easy casts
         /// about 20% of the time, Normal 50%, Hard 75%.
         /// </summary>
-        private double[] sInvokeSkillProbablity = { 0.8, 0.5, 0.25 };
+        private double[] sInvokeSkillProbability = { 0.8, 0.5, 0.25 };
 
         private float mAccumulatedTime;
         private System.Random mRandom;
@@ -152,7 +152,7 @@ namespace ObneBex.Game
 
                 if (mPlayer.ManaLevel > 0)
                 {
-                    if (mRandom.NextDouble() > sInvokeSkillProbablity[(int)Level])
+                    if (mRandom.NextDouble() > sInvokeSkillProbability[(int)Level])
                     {
                         // With the player's own seal level above 5 the skill is spent on
                         // de-sealing; otherwise it seals the target.
