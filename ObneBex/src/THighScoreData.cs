@@ -42,7 +42,7 @@ namespace ObneBex.Game
 
 
 
-            this.TowerClearLevel = new int[4];
+            this.TowerClearLevel = new int[(int)TAltarType.TypeCount];
 
 
             this.AltarOfComboGrade = new int[TAdvState.sMaxLevel];
