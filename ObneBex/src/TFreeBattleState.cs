@@ -135,7 +135,7 @@ namespace ObneBex.Game
                 remainValue = mBaseFallVelocity + (1.0f - remainValue) * mBaseFallVelocity * 9.0f;
 
                 // Only teams 0 and 1 exist, so every player on both teams gets the same speed.
-                for (int i = 0; i < 2; i++)
+                for (int i = 0; i < TWorld.sMaxTeam; i++)
                 {
                     List<TPlayer> teamPlayers = mWorld.GetPlayers(i);
 
