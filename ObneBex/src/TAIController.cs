@@ -415,10 +415,10 @@ namespace ObneBex.Game
             }
 
             // Choose target
-            int[] array = (int[])mMarks.Clone();
-            System.Array.Sort(array);
-            int targetColumn1 = System.Array.IndexOf(mMarks, array[array.Length - 1]);
-            int targetColumn2 = System.Array.IndexOf(mMarks, array[array.Length - 2]);
+            int[] sortedMarks = (int[])mMarks.Clone();
+            System.Array.Sort(sortedMarks);
+            int targetColumn1 = System.Array.IndexOf(mMarks, sortedMarks[sortedMarks.Length - 1]);
+            int targetColumn2 = System.Array.IndexOf(mMarks, sortedMarks[sortedMarks.Length - 2]);
 
             mTargetColumn = targetColumn1;
             mTargetHeight = mHeights[targetColumn1];
