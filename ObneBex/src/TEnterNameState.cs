@@ -199,49 +199,49 @@ namespace ObneBex.Game
 
         void DrawMenuBackgroundFrame()
         {
-            // These locals hide the fields of the same name; this center comes from integer
-            // division of the viewport size.
-            Point mCenter = new Point(mViewport.Width / 2, mViewport.Height / 2);
-            Rectangle mDestRect = new Rectangle(mCenter.X - (int)mCurrentSize.X / 2,
+            // Unlike the mCenter field, this center comes from integer division of the viewport
+            // size.
+            Point center = new Point(mViewport.Width / 2, mViewport.Height / 2);
+            Rectangle destRect = new Rectangle(center.X - (int)mCurrentSize.X / 2,
                 (int)mMargin.Y * 3, (int)mCurrentSize.X, (int)mCurrentSize.Y);
 
             // The panel is centred horizontally but pinned to three margins from the top, and it
             // grows with mCurrentSize.
-            mSpriteBatch.Draw(mInterfaceTexture, mDestRect, TRect.sRects[(int)TRect.TRectType.FrameCenter], Color.White);
+            mSpriteBatch.Draw(mInterfaceTexture, destRect, TRect.sRects[(int)TRect.TRectType.FrameCenter], Color.White);
             Rectangle borderSrcRect = TRect.sRects[(int)TRect.TRectType.FrameLeftTop];
             Color borderColor = Color.White;
             Vector2 borderSize = new Vector2(borderSrcRect.Width, borderSrcRect.Height);
 
             // Draw 4 borders.
 
-            borderSrcRect.X = mDestRect.X - borderSrcRect.Width;
-            borderSrcRect.Y = mDestRect.Y - borderSrcRect.Height;
+            borderSrcRect.X = destRect.X - borderSrcRect.Width;
+            borderSrcRect.Y = destRect.Y - borderSrcRect.Height;
             mSpriteBatch.Draw(mInterfaceTexture, borderSrcRect, TRect.sRects[(int)TRect.TRectType.FrameLeftTop], borderColor);
 
             // borderSrcRect is reused as the destination for each corner. Only X or Y changes
             // between draws, so the corners must be drawn in this clockwise order.
-            borderSrcRect.X = mDestRect.Right;
+            borderSrcRect.X = destRect.Right;
             mSpriteBatch.Draw(mInterfaceTexture, borderSrcRect, TRect.sRects[(int)TRect.TRectType.FrameRightTop], borderColor);
 
-            borderSrcRect.Y = mDestRect.Bottom;
+            borderSrcRect.Y = destRect.Bottom;
             mSpriteBatch.Draw(mInterfaceTexture, borderSrcRect, TRect.sRects[(int)TRect.TRectType.FrameRightBottom], borderColor);
 
             // Before this line borderSrcRect.Width holds the source width, and it is never changed
             // afterwards, so the left offset matches the top-left corner.
-            borderSrcRect.X = mDestRect.X - borderSrcRect.Width;
+            borderSrcRect.X = destRect.X - borderSrcRect.Width;
             mSpriteBatch.Draw(mInterfaceTexture, borderSrcRect, TRect.sRects[(int)TRect.TRectType.FrameLeftBottom], borderColor);
 
             // Draw 4 edges.
             Color edgeColor = Color.White;
-            Rectangle edgeDestRect = new Rectangle(mDestRect.X, mDestRect.Y - borderSrcRect.Height,
-                mDestRect.Width, borderSrcRect.Height);
+            Rectangle edgeDestRect = new Rectangle(destRect.X, destRect.Y - borderSrcRect.Height,
+                destRect.Width, borderSrcRect.Height);
             mSpriteBatch.Draw(mInterfaceTexture, edgeDestRect, TRect.sRects[(int)TRect.TRectType.FrameTop], edgeColor);
-            edgeDestRect.Y = mDestRect.Bottom;
+            edgeDestRect.Y = destRect.Bottom;
             mSpriteBatch.Draw(mInterfaceTexture, edgeDestRect, TRect.sRects[(int)TRect.TRectType.FrameBottom], edgeColor);
-            edgeDestRect = new Rectangle(mDestRect.X - borderSrcRect.Width, mDestRect.Y,
-                borderSrcRect.Width, mDestRect.Height);
+            edgeDestRect = new Rectangle(destRect.X - borderSrcRect.Width, destRect.Y,
+                borderSrcRect.Width, destRect.Height);
             mSpriteBatch.Draw(mInterfaceTexture, edgeDestRect, TRect.sRects[(int)TRect.TRectType.FrameLeft], edgeColor);
-            edgeDestRect.X = mDestRect.Right;
+            edgeDestRect.X = destRect.Right;
             mSpriteBatch.Draw(mInterfaceTexture, edgeDestRect, TRect.sRects[(int)TRect.TRectType.FrameRight], edgeColor);
         }
 
