@@ -271,7 +271,7 @@ namespace ObneBex.Game
 
         protected override void SetupPlayers()
         {
-            TBaseGame mBaseGame = BaseGame;
+            TBaseGame baseGame = BaseGame;
 
             for (int i = 0; i < mRoles.Length; i++)
             {
@@ -301,7 +301,7 @@ namespace ObneBex.Game
                 if (mRoles[i] != TPlayer.TRole.Com)
                 {
                     
-                    mPlayerControllers.Add(new TPlayerController(newPlayer, mBaseGame.InputManager, (int)mRoles[i]));
+                    mPlayerControllers.Add(new TPlayerController(newPlayer, baseGame.InputManager, (int)mRoles[i]));
                 }
                 else
                 {
@@ -409,13 +409,13 @@ namespace ObneBex.Game
 
         private void SetupPlayer1()
         {
-            TBaseGame mBaseGame = BaseGame;
+            TBaseGame baseGame = BaseGame;
 
             TPlayer newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
             newPlayer.Role = TPlayer.TRole.Player2;
             mWorld.AddPlayer(newPlayer, 1);
-            mPlayerControllers.Add(new TPlayerController(newPlayer, mBaseGame.InputManager, 1));
+            mPlayerControllers.Add(new TPlayerController(newPlayer, baseGame.InputManager, 1));
 
         }
 
@@ -433,14 +433,14 @@ namespace ObneBex.Game
 
         private void SetupPlayer3()
         {
-            TBaseGame mBaseGame = BaseGame;
+            TBaseGame baseGame = BaseGame;
             TPlayer newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
             newPlayer.Role = TPlayer.TRole.Player2;
 
             mWorld.AddPlayer(newPlayer, 0);
 
-            mPlayerControllers.Add(new TPlayerController(newPlayer, mBaseGame.InputManager, 1));
+            mPlayerControllers.Add(new TPlayerController(newPlayer, baseGame.InputManager, 1));
 
             newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
@@ -454,14 +454,14 @@ namespace ObneBex.Game
 
         private void SetupPlayer4()
         {
-            TBaseGame mBaseGame = BaseGame;
+            TBaseGame baseGame = BaseGame;
             TPlayer newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
             newPlayer.Role = TPlayer.TRole.Player2;
 
             mWorld.AddPlayer(newPlayer, 1);
 
-            mPlayerControllers.Add(new TPlayerController(newPlayer, mBaseGame.InputManager, 1));
+            mPlayerControllers.Add(new TPlayerController(newPlayer, baseGame.InputManager, 1));
 
             newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
@@ -486,14 +486,14 @@ namespace ObneBex.Game
 
         private void SetupPlayer1P2PCOMCOM()
         {
-            TBaseGame mBaseGame = BaseGame;
+            TBaseGame baseGame = BaseGame;
             TPlayer newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
             newPlayer.Role = TPlayer.TRole.Player2;
 
             mWorld.AddPlayer(newPlayer, 0);
 
-            mPlayerControllers.Add(new TPlayerController(newPlayer, mBaseGame.InputManager, 1));
+            mPlayerControllers.Add(new TPlayerController(newPlayer, baseGame.InputManager, 1));
 
             newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
@@ -518,7 +518,7 @@ namespace ObneBex.Game
 
         private void SetupPlayer5()
         {
-            TBaseGame mBaseGame = BaseGame;
+            TBaseGame baseGame = BaseGame;
 
             TPlayer newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
@@ -526,7 +526,7 @@ namespace ObneBex.Game
 
             mWorld.AddPlayer(newPlayer, 0);
 
-            mPlayerControllers.Add(new TPlayerController(newPlayer, mBaseGame.InputManager, 1));
+            mPlayerControllers.Add(new TPlayerController(newPlayer, baseGame.InputManager, 1));
 
             newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
@@ -535,7 +535,7 @@ namespace ObneBex.Game
 
             mWorld.AddPlayer(newPlayer, 1);
 
-            mPlayerControllers.Add(new TPlayerController(newPlayer, mBaseGame.InputManager, 2));
+            mPlayerControllers.Add(new TPlayerController(newPlayer, baseGame.InputManager, 2));
 
             newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
@@ -551,7 +551,7 @@ namespace ObneBex.Game
 
         private void SetupPlayer6()
         {
-            TBaseGame mBaseGame = BaseGame;
+            TBaseGame baseGame = BaseGame;
 
             TPlayer newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
@@ -559,7 +559,7 @@ namespace ObneBex.Game
 
             mWorld.AddPlayer(newPlayer, 0);
 
-            mPlayerControllers.Add(new TPlayerController(newPlayer, mBaseGame.InputManager, 1));
+            mPlayerControllers.Add(new TPlayerController(newPlayer, baseGame.InputManager, 1));
 
             newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
@@ -568,13 +568,13 @@ namespace ObneBex.Game
 
             mWorld.AddPlayer(newPlayer, 1);
 
-            mPlayerControllers.Add(new TPlayerController(newPlayer, mBaseGame.InputManager, 2));
+            mPlayerControllers.Add(new TPlayerController(newPlayer, baseGame.InputManager, 2));
 
         }
 
         private void SetupPlayer7()
         {
-            TBaseGame mBaseGame = BaseGame;
+            TBaseGame baseGame = BaseGame;
 
             TPlayer newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
@@ -582,7 +582,7 @@ namespace ObneBex.Game
 
             mWorld.AddPlayer(newPlayer, 0);
 
-            mPlayerControllers.Add(new TPlayerController(newPlayer, mBaseGame.InputManager, 1));
+            mPlayerControllers.Add(new TPlayerController(newPlayer, baseGame.InputManager, 1));
 
             newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
@@ -591,7 +591,7 @@ namespace ObneBex.Game
 
             mWorld.AddPlayer(newPlayer, 1);
 
-            mPlayerControllers.Add(new TPlayerController(newPlayer, mBaseGame.InputManager, 2));
+            mPlayerControllers.Add(new TPlayerController(newPlayer, baseGame.InputManager, 2));
 
             newPlayer = new TPlayer();
             newPlayer.SetSeed(mRandom.Next());
@@ -599,7 +599,7 @@ namespace ObneBex.Game
             newPlayer.Role = TPlayer.TRole.Player4;
             mWorld.AddPlayer(newPlayer, 1);
 
-            mPlayerControllers.Add(new TPlayerController(newPlayer, mBaseGame.InputManager, 3));
+            mPlayerControllers.Add(new TPlayerController(newPlayer, baseGame.InputManager, 3));
 
         }
     }
